@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class ShopButtonsManager : MonoBehaviour
+{
+    public void OnBuySmallTipsPack()
+    {
+        IAPManager.Instance.BuySmallTipsPack();
+    }
+    public void OnBuyMediumTipsPack()
+    {
+        IAPManager.Instance.BuyMediumTipsPack();
+    }
+    public void OnBuyLargeTipsPack()
+    {
+        IAPManager.Instance.BuyLargeTipsPack();
+    }
+
+    public void OnWatchRewardedeVideo()
+    {
+        Ads.AdsManager.Instance.ShowRewarded();
+    }
+
+    public void OnShopClose()
+    {
+        IAPManager.Instance.ChangeVisibility(false);
+        SoundManager.Instance.PlaySound(SoundManager.Instance.LevelSelectionUiButtons);
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class VkOptionsHandler : MonoBehaviour
+{
+    void Awake()
+    {
+        DontDestroyOnLoad(gameObject);
+    }
+
+    public void OnVkButton()
+    {
+        Application.ExternalCall("Invite");
+    }
+}
