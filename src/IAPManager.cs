@@ -6,6 +6,8 @@ using UnityEngine.Analytics;
 using System;
 using Ads;
 
+namespace MultisceneManagers.IAP
+{
 public class IAPManager : MonoBehaviour, IStoreListener
 {
     private static IStoreController m_StoreController;
@@ -38,7 +40,7 @@ public class IAPManager : MonoBehaviour, IStoreListener
         }
 
         bool shouldDisableAfterAnim = !willBeVisible;
-        GetComponent<AlphaAnimation>().StartAnimation(!willBeVisible, () =>
+        GetComponent<AlphaAnimationObsolete>().StartAnimation(!willBeVisible, () =>
         {
             if (shouldDisableAfterAnim)
             {
@@ -143,18 +145,18 @@ public class IAPManager : MonoBehaviour, IStoreListener
         if (String.Equals(args.purchasedProduct.definition.id, SMALL_TIPS_PACK, StringComparison.Ordinal))
         {
             Debug.Log("You've just bought 20 tips");
-            TipManager.Instance.AddTips(20);
+            TipManager.Instance.AddHints(20);
         }
         else if (String.Equals(args.purchasedProduct.definition.id, MEDIUM_TIPS_PACK, StringComparison.Ordinal))
         {
             Debug.Log("You've just bought 50 tips with no ads");
-            TipManager.Instance.AddTips(50);
+            TipManager.Instance.AddHints(50);
         }
         else if (String.Equals(args.purchasedProduct.definition.id, LARGE_TIPS_PACK, StringComparison.Ordinal))
         {
 
             Debug.Log("You've just bought 200 tips with no ads");
-            TipManager.Instance.AddTips(200);
+            TipManager.Instance.AddHints(200);
         }
         else
         {
@@ -168,4 +170,5 @@ public class IAPManager : MonoBehaviour, IStoreListener
     {
         Debug.Log(string.Format("OnPurchaseFailed: FAIL. Product: '{0}', PurchaseFailureReason: {1}", product.definition.storeSpecificId, failureReason));
     }
+}
 }

@@ -33,7 +33,7 @@ public class InfoWindowController : MonoBehaviour
     private void Start()
     {
         // Starts fully transparent with children off, so the first ShowWindow fades in from zero.
-        AlphaAnimation.Animate<InfoWindowController>(this, 0);
+        AlphaAnimation.Animate<InfoWindowController>(this, 0, 0);
         raycastDisabler.gameObject.SetActive(false);
         foreach (Transform item in transform)
         {

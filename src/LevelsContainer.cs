@@ -4,12 +4,10 @@ using UnityEditor;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core.Utils.Misc;
 using JsonClasses;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Core.Data.Core.DataManager;
 using LevelPacks;
 
 [CreateAssetMenu(menuName = "Levels")]

@@ -49,19 +49,19 @@ public class PreloaderInitializator : MonoBehaviour
         {
             case SystemLanguage.Russian:
                 {
-                    LocalizationManager.CurrentLanguage = "Russian";
+                    I2.Loc.LocalizationManager.CurrentLanguage = "Russian";
                     break;
                 }
 
             case SystemLanguage.English:
                 {
-                    LocalizationManager.CurrentLanguage = "English";
+                    I2.Loc.LocalizationManager.CurrentLanguage = "English";
                     break;
                 }
 
             default:
                 {
-                    LocalizationManager.CurrentLanguage = "English";
+                    I2.Loc.LocalizationManager.CurrentLanguage = "English";
                     break;
                 }
         }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using MultisceneManagers.IAP;
 
 public class ShopButtonsManager : MonoBehaviour
 {
@@ -17,7 +18,7 @@ public class ShopButtonsManager : MonoBehaviour
 
     public void OnWatchRewardedeVideo()
     {
-        Ads.AdsManager.Instance.ShowRewarded();
+        MultisceneManagers.Ads.AdsManager.Instance.ShowRewarded();
     }
 
     public void OnShopClose()

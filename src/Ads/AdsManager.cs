@@ -212,7 +212,7 @@ namespace Ads
         }
 
         #region -- IInterstitialAdListener implementation --
-        public void onInterstitialLoaded() { }
+        public void onInterstitialLoaded(bool isPrecache) { }
         public void onInterstitialFailedToLoad() { }
         public void onInterstitialShown() { }
 
@@ -237,10 +237,10 @@ namespace Ads
         public void onRewardedVideoFinished(int amount, string name)
         {
             IsAdShowing = false;
-            TipManager.Instance.GetRewardedTips();
+            TipManager.Instance.GetRewardedHints();
         }
 
-        public void onRewardedVideoClosed() { }
+        public void onRewardedVideoClosed(bool finished) { }
         #endregion
 
         private IEnumerator Delay(float time, Action function)

@@ -1,3 +1,4 @@
+using JsonClasses;
 namespace GameScreen
 {
     using System;
@@ -5,11 +6,10 @@ namespace GameScreen
     using System.Collections.Generic;
     using System.Linq;
     using I2.Loc;
-    using JsonClasses;
-    using Stores;
+    using GameScreen.PopupHint.OnRiverText;
     using UnityEngine;
     using UnityEngine.UI;
-    using Utilities;
+    using global::Utilities;
     using Random = UnityEngine.Random;
   
     public class FieldScript : MonoBehaviour

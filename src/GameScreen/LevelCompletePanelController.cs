@@ -13,6 +13,7 @@ using Utilities.AlphaAnimation;
 using MultisceneManagers.Ads;
 
 using Ads;
+using AdsManager = MultisceneManagers.Ads.AdsManager;
 
 namespace GameScreen
 {

@@ -24,6 +24,19 @@ namespace JsonClasses
     }
 
     [Serializable]
+    public class Cell
+    {
+        public int X;
+        public int Y;
+
+        public Cell(int x, int y)
+        {
+            X = x;
+            Y = y;
+        }
+    }
+
+    [Serializable]
     public class Stone
     {
         public int X;

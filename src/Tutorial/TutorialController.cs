@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using GameScreen;
+using GameScreen.PopupHint.OnRiverText;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
@@ -145,7 +146,7 @@ public class TutorialController : MonoBehaviour
         stateStack.Push(new Tutorial.TapAccentState(GetStateNameWithPrefix("tap_on_cells"), tapFingerPrefab, false)
         { AccentCells = new List<Cell> { FieldScript.Instance.Field[3, 2] }, AccentController = accentController });
 
-        stateStack.Push(new Tutorial.TapAccentState(GetStateNameWithPrefix("tap_on_cells"), tapFingerPrefab)
+        stateStack.Push(new Tutorial.TapAccentState(GetStateNameWithPrefix("tap_on_cells"), tapFingerPrefab, true)
         { AccentCells = new List<Cell> { FieldScript.Instance.Field[2, 3] }, AccentController = accentController });
 
         stateStack.Push(new Tutorial.ShowUIState(tutorialUiController, attentionSign, ScriptLocalization.Tutorial_AboutContating,

@@ -3,7 +3,6 @@ using MultisceneManagers.Ads;
 using MultisceneManagers.IAP;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Level = Analytics.Level;
 using System;
 
 namespace Menu.LevelSelection.WheelSelector
