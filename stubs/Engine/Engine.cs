@@ -61,6 +61,9 @@ namespace StandIn
 
         internal static void Register(GameObject go) => objects.Add(go);
 
+        /// <summary>The scene's objects of a name, in the order they were made.</summary>
+        public static IEnumerable<GameObject> SceneObjectsByName(string name) => SceneObjects().Where(go => go.name == name);
+
         internal static IEnumerable<GameObject> SceneObjects() => objects.Where(go => !go.destroyed && !go.IsAsset).ToList();
 
         /// <summary>An object that stands for a prefab: it is copied by Instantiate and never runs.</summary>
@@ -72,7 +75,7 @@ namespace StandIn
         {
             if (!builders.TryGetValue(name, out Action build)) throw new ArgumentException("Scene '" + name + "' is not registered");
             foreach (GameObject go in objects.ToList())
-                if (!go.destroyed && go.transform.parent == null && !go.persistent && !go.asset) DestroyNow(go);
+                if (!go.destroyed && go.transform.parent == null && !go.persistent) DestroyNow(go);
             objects.RemoveAll(go => go.destroyed);
             int first = objects.Count;
             ActiveSceneName = name;
