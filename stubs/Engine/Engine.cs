@@ -42,7 +42,8 @@ namespace StandIn
         /// <summary>Destroys every object and forgets the engine's state, for a fresh start.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in objects.ToList()) if (go.transform.parent == null) DestroyNow(go);
+            for (int pass = 0; pass < 10 && objects.Any(go => !go.destroyed); pass++)
+                foreach (GameObject go in objects.ToList()) if (go.transform.parent == null) DestroyNow(go);
             objects.Clear();
             destroyQueue.Clear();
             Coroutines.Clear();
