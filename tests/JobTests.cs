@@ -1,11 +1,16 @@
 using System.IO;
 using System.Linq;
 using GameScreen;
+using Menu;
+using Menu.LevelSelection.Grid;
+using Menu.LevelSelection.WheelSelector;
 using LevelPacks;
 using MultisceneManagers.IAP;
 using StandIn;
 using UnityEngine;
 using Xunit;
+using Host;
+using Object = UnityEngine.Object;
 
 namespace Tests
 {
@@ -153,6 +158,252 @@ namespace Tests
             game.Player.Click("NextLevelButton");
             game.Until(() => FieldScript.Instance != field && FieldScript.Instance != null);
             Assert.Equal(Config(0, 1).Uid, LevelLoader.Instance.CurrentLevel.Uid);
+        }
+    
+
+        [Fact]
+        public void WheelSelectsPacksBySpinAndTapAndTheGridOpensTheTappedLevel()
+        {
+            using var game = new Session();
+            ObjectGrid grid = MenuController.Instance.LevelsGrid;
+            string[] Levels() => grid.GridItems.Select(b => b.LevelId).ToArray();
+            Assert.Equal(Packs.Instance.PackArray[LevelLoader.Instance.CurrentPackNumber].Configs.Select(c => c.Uid), Levels());
+
+            game.Player.Click("Segment 2");
+            game.Until(() => Levels().SequenceEqual(Packs.Instance.PackArray[1].Configs.Select(c => c.Uid)), 5);
+
+            game.Player.Spin(150);
+            game.Until(() => !Levels().SequenceEqual(Packs.Instance.PackArray[1].Configs.Select(c => c.Uid)), 10);
+            game.Player.Wait(2);
+            Segment selected = Object.FindObjectsOfType<Segment>().Single(s => s.Selected);
+            Assert.Equal(selected.PackReference.Configs.Select(c => c.Uid), Levels());
+            Assert.True(Mathf.Abs(Mathf.DeltaAngle(selected.transform.rotation.eulerAngles.z, 0)) < 1);
+
+            game.Player.Click("LevelButton(Clone)", 2);
+            game.Until(() => FieldScript.Instance != null);
+            Assert.Equal(selected.PackReference.Configs[1].Uid, LevelLoader.Instance.CurrentLevel.Uid);
+        }
+
+        [Fact]
+        public void CountdownUnlocksTheNextPackAndThePopupBuysTheOneAfterForHints()
+        {
+            using var game = new Session(prefs: () => PlayerPrefs.SetInt("TipCount", 12));
+            RotationWheel wheel = MenuController.Instance.Selector;
+            Assert.True(wheel.Timer.IsActivated);
+            Assert.Equal(4, wheel.NextPackNumber);
+
+            wheel.Timer.CurrentTime = 0;
+            game.Until(() => Packs.Instance.PackArray[3].IsAvalable);
+            Assert.Equal(1, PlayerPrefs.GetInt("Pack" + Packs.Instance.PackArray[3].Uid));
+            game.Until(() => PointerMaker.CurrentActivePointer != null);
+
+            game.Player.Click("Segment 4");
+            game.Until(() => PointerMaker.CurrentActivePointer == null && wheel.Timer.IsActivated, 5);
+            Assert.Equal(5, wheel.NextPackNumber);
+
+            game.Player.Click("GetMorePacks");
+            Assert.Equal("Open now for 10", Player.FindObject("PriceText").GetComponent<TMPro.TMP_Text>().text);
+            game.Player.Click("BuyPackButton");
+            Assert.Equal(2, TipManager.Instance.CurrentTipCount);
+            game.Until(() => Packs.Instance.PackArray[4].IsAvalable, 10);
+
+            PlayerPrefs.DeleteKey("Pack" + Packs.Instance.PackArray[4].Uid);
+            Packs.Instance.PackArray[4].IsAvalable = false;
+            wheel.Timer.StartTimer(3600 * 1000);
+            game.Player.Click("GetMorePacks");
+            game.Player.Click("BuyPackButton");
+            Assert.True(IAPManager.Instance.gameObject.activeSelf);
+            Assert.Equal(2, TipManager.Instance.CurrentTipCount);
+        }
+
+        [Fact]
+        public void ShopStaysUnpaidGivesHintsForAVideoAndCloses()
+        {
+            using var game = new Session();
+            game.Player.Click("PlusButton");
+            Assert.True(IAPManager.Instance.gameObject.activeSelf);
+
+            game.Player.Click("SmallPackButton");
+            Assert.True(game.Logged("store: declined small_tips_pack"));
+            Assert.Equal(5, TipManager.Instance.CurrentTipCount);
+
+            UnityEngine.Purchasing.UnityPurchasing.PayNextPurchaseForTest();
+            game.Player.Click("MediumPackButton");
+            Assert.Equal(55, TipManager.Instance.CurrentTipCount);
+
+            game.Player.Click("WatchVideoButton");
+            Assert.Equal(57, TipManager.Instance.CurrentTipCount);
+
+            game.Player.Click("CloseShopButton");
+            game.Until(() => !IAPManager.Instance.gameObject.activeSelf, 2);
+        }
+
+        [Fact]
+        public void GiftGivesHintsOnceItsWaitHasPassed()
+        {
+            void PurchaseTutorialDone() => PlayerPrefs.SetInt("ShowPurchaseTutorial", 1);
+            using (var game = new Session(prefs: PurchaseTutorialDone))
+            {
+                UnityEngine.UI.Button gift = Player.FindObject("GiftButton").GetComponent<UnityEngine.UI.Button>();
+                Assert.True(gift.interactable);
+                game.Player.Click("GiftButton");
+                Assert.Equal(8, TipManager.Instance.CurrentTipCount);
+                Assert.True(game.Logged("play GiftOpen"));
+                Assert.False(gift.interactable);
+                game.Player.Click("GiftButton");
+                Assert.Equal(8, TipManager.Instance.CurrentTipCount);
+            }
+            using (new Session(prefs: () =>
+            {
+                PurchaseTutorialDone();
+                PlayerPrefs.SetString("LastTimeGiftOpen", System.DateTime.Now.AddMinutes(-31).Ticks.ToString());
+            }))
+            {
+                Assert.True(Player.FindObject("GiftButton").GetComponent<UnityEngine.UI.Button>().interactable);
+            }
+        }
+
+        [Fact]
+        public void FirstHintOverlayGivesABonusHintOnItsLevelOnce()
+        {
+            using var game = new Session();
+            FieldScript field = game.Level(0, 1);
+            Assert.Equal(6, TipManager.Instance.CurrentTipCount);
+            Assert.True(Player.FindObject("AccentMask") != null);
+            Assert.DoesNotContain(field.Field.Cast<Cell>(), c => c.IsClickable);
+
+            game.Player.Click("AccentTipButton");
+            Assert.Equal(5, TipManager.Instance.CurrentTipCount);
+            Assert.Equal(Town.ComplitionState.Tip, Assert.Single(field.Towns).State);
+            Assert.All(field.Field.Cast<Cell>(), c => Assert.True(c.IsClickable));
+
+            game.Level(0, 1);
+            Assert.Null(Player.FindObject("AccentMask"));
+            Assert.Equal(5, TipManager.Instance.CurrentTipCount);
+        }
+
+        [Fact]
+        public void RulesOverlayBlocksTheFieldUntilClosed()
+        {
+            using var game = new Session();
+            game.Level(0, 0);
+            FieldTouchController touch = Object.FindObjectOfType<FieldTouchController>();
+            game.Player.Click("RulesButton");
+            Assert.NotNull(Player.FindObject("GameRules"));
+            Assert.False(touch.IsActive);
+            game.Player.Tap(0, 3);
+            Assert.Empty(FieldScript.Instance.Towns);
+
+            game.Player.Click("CloseRulesButton");
+            game.Until(() => Player.FindObject("GameRules") == null, 2);
+            Assert.True(touch.IsActive);
+        }
+
+        [Fact]
+        public void MenuAdsFollowTheRemoteConfigPattern()
+        {
+            using var game = new Session();
+            Assert.Equal(1, game.Count("ads: interstitial shown"));
+            for (int entry = 0; entry < 2; entry++)
+            {
+                game.Level(0, 0);
+                LevelLoader.Instance.LoadMenu();
+                game.Until(() => Engine.ActiveSceneName == SceneNamesProvider.Menu && MenuController.Instance != null);
+                game.Player.Wait(0.2f);
+            }
+            Assert.Equal(2, game.Count("ads: interstitial shown"));
+        }
+
+        [Fact]
+        public void AnalyticsSendsLevelEventsPropertiesAndTheQuitEvent()
+        {
+            using var game = new Session();
+            game.Level(0, 0);
+            Solve(game, Config(0, 0));
+            Assert.True(game.Logged("analytics: solved_level_1_1 pack_number=1 level_number=1 town_size=2 uid=" + Config(0, 0).Uid));
+            Assert.True(game.Logged("analytics: property levels_solved=1"));
+
+            game.Player.Pause();
+            Assert.True(game.Logged("analytics: first_app_quit scene_name=Game solved_level_count=1"));
+            game.Player.Pause();
+            Assert.True(game.Logged("analytics: not_first_app_quit"));
+        }
+
+        [Fact]
+        public void EachSceneHasItsMusicAndTheFieldItsSounds()
+        {
+            using var game = new Session();
+            Assert.True(game.Logged("sound: loop Menu Music"));
+            game.Level(0, 0);
+            Assert.True(game.Logged("sound: loop Game Music 1"));
+            Assert.True(game.Logged("sound: play LevelStarted"));
+            game.Player.Tap(0, 3);
+            Assert.True(game.Logged("sound: play TownSet"));
+            game.Player.Wait(60);
+            Assert.True(game.Logged("sound: loop Game Music 2"));
+        }
+
+        [Fact]
+        public void CloudsCoverTheSceneChange()
+        {
+            using var game = new Session();
+            game.Level(0, 0);
+            LevelLoader.Instance.LoadMenu();
+            GameObject clouds = CloudController.Instance.gameObject;
+            game.Player.Frames(2);
+            Assert.True(clouds.activeSelf);
+            Assert.Equal(SceneNamesProvider.Game, Engine.ActiveSceneName);
+            game.Until(() => Engine.ActiveSceneName == SceneNamesProvider.Menu, 1);
+            Assert.True(clouds.activeSelf);
+            game.Until(() => !clouds.activeSelf, 1);
+            Assert.Equal(20, Application.targetFrameRate);
+        }
+
+        [Fact]
+        public void LanguageButtonsAndDropdownTranslateTermsWithParameters()
+        {
+            using var game = new Session();
+            game.Player.Click("RussianButton");
+            Assert.Equal("Russian", I2.Loc.LocalizationManager.CurrentLanguage);
+            game.Player.Click("GetMorePacks");
+            Assert.Equal("Открыть сейчас за 5", Player.FindObject("PriceText").GetComponent<TMPro.TMP_Text>().text);
+
+            game.Level(0, 0);
+            Assert.Equal("Размер города: 2", Player.FindObject("TownSizeText").GetComponent<TMPro.TMP_Text>().text);
+            Assert.Equal("Уровень 1/4", Player.FindObject("LevelNumberText").GetComponent<TMPro.TMP_Text>().text);
+
+            LevelLoader.Instance.LoadMenu();
+            game.Until(() => Player.FindObject("LanguageDropdown") != null);
+            UnityEngine.UI.Dropdown dropdown = Player.FindObject("LanguageDropdown").GetComponent<UnityEngine.UI.Dropdown>();
+            Assert.Equal(1, dropdown.value);
+            dropdown.value = 0;
+            Assert.Equal("English", I2.Loc.LocalizationManager.CurrentLanguage);
+        }
+
+        [Fact]
+        public void DecorationSurroundsTheFieldAndMoves()
+        {
+            using var game = new Session();
+            FieldScript field = game.Level(0, 0);
+            GameObject scenery = Object.FindObjectsOfType<ObjectGenerator>().Length == 0 ? null : Object.FindObjectOfType<ObjectGenerator>().gameObject;
+            Assert.Null(scenery);
+            ObjectGenerator generator = Engine.SceneObjectsByName("Scenery").Single().GetComponent<ObjectGenerator>();
+            Assert.NotEmpty(generator.GetComponentsInChildren<CollisionObject>(true));
+            Assert.All(generator.GetComponentsInChildren<CollisionObject>(true), o => Assert.False(
+                o.transform.position.x > generator.Left && o.transform.position.x < generator.Right
+                && o.transform.position.y > generator.Bottom && o.transform.position.y < generator.Top));
+            Assert.Null(Player.FindObject("Background Camera"));
+            Assert.NotNull(Player.FindObject("BackgroundImage").GetComponent<UnityEngine.UI.RawImage>().texture);
+            Assert.Equal(Camera.main.orthographicSize / 5, field.TownsOnRiversTexts.Values.First().Pad.transform.localScale.x, 3);
+            Assert.Equal(1.5f, Engine.SceneObjectsByName("Cloud").Single().transform.localScale.x);
+
+            Vector3 walker = Player.FindObject("Walker").transform.position;
+            game.Player.Tap(0, 3);
+            Transform windmill = field.Field[0, 3].transform.Find("Houses").GetComponentInChildren<Houses.Rotation>().transform;
+            Quaternion turned = windmill.rotation;
+            game.Player.Wait(3);
+            Assert.NotEqual(walker, Player.FindObject("Walker").transform.position);
+            Assert.NotEqual(turned.eulerAngles.z, windmill.rotation.eulerAngles.z);
         }
     }
 }
