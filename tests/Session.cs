@@ -66,7 +66,7 @@ namespace Tests
 
         public void Dispose()
         {
-            Assert.DoesNotContain(Engine.Records, r => r.StartsWith("exception"));
+            Assert.True(!Engine.Records.Any(r => r.StartsWith("exception")), string.Join("\n", Engine.Records.Where(r => r.StartsWith("exception"))));
             Engine.Reset();
             try { Directory.Delete(folder, true); } catch (IOException) { }
         }

@@ -24,6 +24,10 @@ namespace UnityEngine
         public static T CreateInstance<T>() where T : ScriptableObject
         {
             var instance = (T)Activator.CreateInstance(typeof(T), true);
+            foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && field.GetValue(instance) == null
+                    && (field.FieldType.IsArray || field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
+                    field.SetValue(instance, field.FieldType.IsArray ? Array.CreateInstance(field.FieldType.GetElementType(), 0) : Activator.CreateInstance(field.FieldType));
             instance.Enable();
             return instance;
         }
