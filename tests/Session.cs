@@ -20,10 +20,12 @@ namespace Tests
     public sealed class Session : IDisposable
     {
         public readonly Player Player = new Player(Engine.Frame);
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        public readonly string Folder;
 
-        public Session(bool tutorialPassed = true, Action prefs = null)
+        /// <summary>A start in a new data folder, or in the given one as a restart.</summary>
+        public Session(bool tutorialPassed = true, Action prefs = null, string folder = null)
         {
+            Folder = folder ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
             Engine.Echo = false;
             Engine.Reset();
             foreach (FieldInfo field in typeof(LevelLoader).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
@@ -32,7 +34,7 @@ namespace Tests
                 field.SetValue(null, null);
             FirebaseRemoteConfig.Reset();
             Appodeal.Reset();
-            Application.DataPath = folder;
+            Application.DataPath = Folder;
             Scenes.Register();
             if (tutorialPassed) PlayerPrefs.SetInt(LevelLoader.PrefsKeyIsTutorialPassed, 1);
             prefs?.Invoke();
@@ -54,8 +56,9 @@ namespace Tests
         /// <summary>Loads a level through the game's loader and waits for its field.</summary>
         public GameScreen.FieldScript Level(int pack, int level)
         {
+            GameScreen.FieldScript previous = GameScreen.FieldScript.Instance;
             LevelLoader.Instance.LoadLevel(pack, level);
-            Until(() => Engine.ActiveSceneName == SceneNamesProvider.Game && GameScreen.FieldScript.Instance != null);
+            Until(() => GameScreen.FieldScript.Instance != null && GameScreen.FieldScript.Instance != previous);
             Player.Wait(0.5f);
             return GameScreen.FieldScript.Instance;
         }
@@ -68,7 +71,6 @@ namespace Tests
         {
             Assert.True(!Engine.Records.Any(r => r.StartsWith("exception")), string.Join("\n", Engine.Records.Where(r => r.StartsWith("exception"))));
             Engine.Reset();
-            try { Directory.Delete(folder, true); } catch (IOException) { }
         }
     }
 }
