@@ -383,15 +383,22 @@ namespace Tests
         [Fact]
         public void DecorationSurroundsTheFieldAndMoves()
         {
+            using (var tutorial = new Session(tutorialPassed: false))
+            {
+                SpriteRenderer glow = Engine.SceneObjectsByName("RiverGlow").Single().GetComponent<SpriteRenderer>();
+                glow.gameObject.SetActive(true);
+                tutorial.Player.Wait(0.25f);
+                float alpha = glow.color.a;
+                tutorial.Player.Wait(0.25f);
+                Assert.NotEqual(alpha, glow.color.a);
+            }
             using var game = new Session();
             FieldScript field = game.Level(0, 0);
-            GameObject scenery = Object.FindObjectsOfType<ObjectGenerator>().Length == 0 ? null : Object.FindObjectOfType<ObjectGenerator>().gameObject;
-            Assert.Null(scenery);
+            Assert.Null(Object.FindObjectOfType<ObjectGenerator>());
             ObjectGenerator generator = Engine.SceneObjectsByName("Scenery").Single().GetComponent<ObjectGenerator>();
             Assert.NotEmpty(generator.GetComponentsInChildren<CollisionObject>(true));
             Assert.All(generator.GetComponentsInChildren<CollisionObject>(true), o => Assert.False(
-                o.transform.position.x > generator.Left && o.transform.position.x < generator.Right
-                && o.transform.position.y > generator.Bottom && o.transform.position.y < generator.Top));
+                Mathf.Abs(o.transform.position.x) < field.FieldWidth / 2f && Mathf.Abs(o.transform.position.y) < field.FieldHeight / 2f));
             Assert.Null(Player.FindObject("Background Camera"));
             Assert.NotNull(Player.FindObject("BackgroundImage").GetComponent<UnityEngine.UI.RawImage>().texture);
             Assert.Equal(Camera.main.orthographicSize / 5, field.TownsOnRiversTexts.Values.First().Pad.transform.localScale.x, 3);
