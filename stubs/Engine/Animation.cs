@@ -60,11 +60,9 @@ namespace UnityEngine
         [NonSerialized] private readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
 
         public void SetTrigger(string name) => triggers.Add(name);
-        public void ResetTrigger(string name) => triggers.Remove(name);
         public void SetBool(string name, bool value) => parameters[name] = value ? 1 : 0;
         public bool GetBool(string name) => parameters.TryGetValue(name, out float v) && v != 0;
         public void SetFloat(string name, float value) => parameters[name] = value;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out float v) ? v : 0;
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {

@@ -258,7 +258,6 @@ namespace StandIn
                 DestroyNow(entry.target);
             }
             objects.RemoveAll(go => go.destroyed);
-            Input.EndFrame();
             if (pendingScene != null)
             {
                 string name = pendingScene;

@@ -34,8 +34,6 @@ namespace UnityEngine
 
         public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
 
-        public int GetInstanceID() => RuntimeHelpers.GetHashCode(this);
-
         public override string ToString() => name + " (" + GetType().Name + ")";
 
         public static T Instantiate<T>(T original) where T : Object => Cloner.Clone(original, null, false, null);
@@ -44,9 +42,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
             => Cloner.Clone(original, parent, true, (position, rotation));
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-            => Cloner.Clone(original, null, true, (position, rotation));
 
         public static void Destroy(Object obj) => Destroy(obj, 0f);
 
@@ -115,8 +110,6 @@ namespace UnityEngine
         public bool activeInHierarchy => activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public SceneManagement.Scene scene => new SceneManagement.Scene(persistent ? "DontDestroyOnLoad" : Engine.ActiveSceneName);
         internal bool IsAsset => transform.root.gameObject.asset;
-
-        public bool CompareTag(string value) => tagName == value;
 
         public void SetActive(bool value)
         {
@@ -209,7 +202,6 @@ namespace UnityEngine
         public override string name { get => gameObject.name; set => gameObject.name = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
@@ -280,8 +272,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public sealed class WaitUntil : IEnumerator
     {

@@ -97,7 +97,7 @@ namespace UnityEngine
     public class BoxCollider2D : Collider2D
     {
         public Vector2 offset;
-        public Vector2 size = Vector2.one;
+        public Vector2 size = new Vector2(1, 1);
 
         internal bool Contains(Vector2 point)
         {
@@ -256,7 +256,7 @@ namespace UnityEngine
         public Color color = Color.white;
         public bool flipX;
         public SpriteDrawMode drawMode;
-        public Vector2 size = Vector2.one;
+        public Vector2 size = new Vector2(1, 1);
 
         public override Bounds bounds
         {
@@ -314,9 +314,8 @@ namespace UnityEngine
         }
 
         public MinMaxGradient lifetimeColor = new MinMaxGradient { color = Color.white, gradient = new Gradient() };
-        public bool isPlaying { get; private set; }
         public ColorOverLifetimeModule colorOverLifetime => new ColorOverLifetimeModule { owner = this };
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Play() { }
+        public void Stop() { }
     }
 }

@@ -25,7 +25,7 @@ namespace UnityEngine
         public static int height { get; set; } = 1920;
     }
 
-    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11 }
+    public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, Android = 11 }
     public enum SystemLanguage { English = 10, Russian = 30, Unknown = 42 }
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
     public enum StackTraceLogType { None, ScriptOnly, Full }
@@ -85,7 +85,7 @@ namespace UnityEngine
         public static void LogException(Exception exception) => Engine.Log("exception", exception.ToString());
     }
 
-    public enum KeyCode { None = 0, Escape = 27, Space = 32 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     public static class Input
     {
@@ -96,7 +96,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; private set; }
         public static bool GetMouseButton(int button) => button == 0 && held;
         public static bool GetMouseButtonDown(int button) => button == 0 && held && !wasHeld;
-        public static bool GetMouseButtonUp(int button) => button == 0 && !held && wasHeld;
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
 
         /// <summary>The driver's setting: the pointer for the next frame.</summary>
@@ -118,8 +117,6 @@ namespace UnityEngine
             keys.UnionWith(nextKeys);
             nextKeys.Clear();
         }
-
-        internal static void EndFrame() { }
 
         internal static void Clear()
         {

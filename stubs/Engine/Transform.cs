@@ -60,7 +60,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => localPositionValue; set => localPositionValue = value; }
         public Quaternion localRotation { get => localRotationValue; set => localRotationValue = value; }
         public Vector3 localScale { get => localScaleValue; set => localScaleValue = value; }
-        public Vector3 localEulerAngles { get => localRotationValue.eulerAngles; set => localRotationValue = Quaternion.Euler(value); }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 
         public Vector3 position

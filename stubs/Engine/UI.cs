@@ -19,7 +19,6 @@ namespace UnityEngine.Events
         [NonSerialized] private readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
         public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke() { foreach (UnityAction call in listeners.ToList()) call(); }
     }
 
@@ -42,7 +41,6 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) { }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     public interface IEventSystemHandler { }
@@ -67,11 +65,9 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => (RectTransform)transform;
     }
 
-    public class MaskableGraphic : Graphic { }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum Type { Simple, Sliced, Tiled }
         public Sprite sprite;
         public Type type;
         public bool preserveAspect;
@@ -82,12 +78,12 @@ namespace UnityEngine.UI
         }
     }
 
-    public class RawImage : MaskableGraphic
+    public class RawImage : Graphic
     {
         public Texture texture;
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public string text = string.Empty;
     }
@@ -150,7 +146,7 @@ namespace TMPro
 {
     using UnityEngine.UI;
 
-    public class TMP_Text : MaskableGraphic
+    public class TMP_Text : Graphic
     {
         [UnityEngine.SerializeField] private string content = string.Empty;
         public float fontSize = 36;
