@@ -211,10 +211,9 @@ namespace Tests
         [Fact]
         public void TimerSurvivesARestartElapsesOnceAndEndsWhenSetToZero()
         {
-            string folder;
-            using (var game = new Session())
+            string folder = Session.NewFolder();
+            using (new Session(folder: folder))
             {
-                folder = game.Folder;
                 Utilities.Timer timer = MenuController.Instance.Selector.Timer;
                 timer.StartTimer(5000);
             }

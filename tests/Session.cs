@@ -21,11 +21,13 @@ namespace Tests
     {
         public readonly Player Player = new Player(Engine.Frame);
         public readonly string Folder;
+        private readonly bool ownFolder;
 
         /// <summary>A start in a new data folder, or in the given one as a restart.</summary>
         public Session(bool tutorialPassed = true, Action prefs = null, string folder = null)
         {
-            Folder = folder ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+            ownFolder = folder == null;
+            Folder = folder ?? NewFolder();
             Engine.Echo = false;
             Engine.Reset();
             foreach (FieldInfo field in typeof(LevelLoader).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
@@ -63,6 +65,8 @@ namespace Tests
             return GameScreen.FieldScript.Instance;
         }
 
+        public static string NewFolder() => Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
         public bool Logged(string text) => Engine.Records.Any(r => r.Contains(text));
 
         public int Count(string text) => Engine.Records.Count(r => r.Contains(text));
@@ -71,6 +75,7 @@ namespace Tests
         {
             Assert.True(!Engine.Records.Any(r => r.StartsWith("exception")), string.Join("\n", Engine.Records.Where(r => r.StartsWith("exception"))));
             Engine.Reset();
+            if (ownFolder) Directory.Delete(Folder, true);
         }
     }
 }
