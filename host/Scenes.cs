@@ -142,7 +142,6 @@ namespace Host
             edge.tag = "FieldEdge";
             Set(field, "edgePrefab", Add<SpriteRenderer>(edge));
             field.UILevelCompletePanel = levelComplete;
-            field.flowOfRiver = Obj("FlowOfRiver");
             field.UIMenuButton = menuButton.gameObject;
             field.UIClearFieldButton = clearButton.gameObject;
             field.types = Enumerable.Range(0, 16).Select(i => new Town.OutlineType
@@ -173,7 +172,7 @@ namespace Host
             cell.layer = LayerMask.NameToLayer("Background");
             Transform t = cell.transform;
             Sprite("SandBackground", t);
-            Sprite("River", t, null).sprite = null;
+            Child<SpriteRenderer>("River", t);
             Sprite("Grass", t);
             Sprite("Bottom Slice", t);
             Obj("Houses", t);

@@ -167,8 +167,7 @@ namespace StandIn
             if (method == null) return null;
             try
             {
-                object result = method.Invoke(behaviour, method.GetParameters().Length == 0 ? null : args);
-                return result;
+                return method.Invoke(behaviour, method.GetParameters().Length == 0 ? null : args);
             }
             catch (TargetInvocationException e)
             {
