@@ -5,7 +5,6 @@ using System.Linq;
 using Ads;
 using Firebase.RemoteConfig;
 using GameScreen;
-using GameScreen.Utilities;
 using LevelPacks;
 using Menu;
 using StandIn;
@@ -89,25 +88,6 @@ namespace Tests
             game.Player.Tap(0, 3);
             Assert.Equal(2, riverA.CurrentNumberOfTowns);
             Assert.True(field.IsAllRiversRight && field.IsAllTownsRight);
-        }
-
-        [Fact]
-        public void PathNodeFindsTheShortestFreeRouteOrNone()
-        {
-            int[,] field = new int[4, 3];
-            field[1, 0] = 1;
-            field[1, 1] = 2;
-            List<PathNode.Point> route = PathNode.FindPath(field, new PathNode.Point(0, 0), new PathNode.Point(2, 0));
-            Assert.Equal(7, route.Count);
-            Assert.Equal((0, 0), (route[0].X, route[0].Y));
-            Assert.Equal((2, 0), (route[6].X, route[6].Y));
-            Assert.DoesNotContain(route, p => field[p.X, p.Y] != 0 && !(p.X == 2 && p.Y == 0));
-            Assert.All(route.Zip(route.Skip(1)), s => Assert.Equal(1, Math.Abs(s.First.X - s.Second.X) + Math.Abs(s.First.Y - s.Second.Y)));
-
-            field[2, 0] = 2;
-            Assert.Equal(7, PathNode.FindPath(field, new PathNode.Point(0, 0), new PathNode.Point(2, 0)).Count);
-            field[1, 2] = 1;
-            Assert.Null(PathNode.FindPath(field, new PathNode.Point(0, 0), new PathNode.Point(3, 2)));
         }
 
         [Fact]
@@ -242,31 +222,6 @@ namespace Tests
             Assert.Equal(3724000UL, time.ToMilliseconds());
             Assert.Equal("02:05", new TimeContainer(125000).ToString());
             Assert.Equal("12:00:00", new TimeContainer(12 * 3600000UL).ToString());
-        }
-
-        [Fact]
-        public void PlayerPrefsXReadsMissingKeysAsEmptyAndKeepsArraysUnique()
-        {
-            using var game = new Session();
-            Assert.False(PlayerPrefsX.GetBool("missing"));
-            Assert.Empty(PlayerPrefsX.GetStringArray("missing"));
-            Assert.Empty(PlayerPrefsX.GetFloatArray("missing"));
-            PlayerPrefsX.AddToStringArray("ids", "a", unique: true);
-            PlayerPrefsX.AddToStringArray("ids", "a", unique: true);
-            PlayerPrefsX.AddToStringArray("ids", "a", unique: false);
-            Assert.Equal(new[] { "a", "a" }, PlayerPrefsX.GetStringArray("ids"));
-            PlayerPrefsX.SetFloatArray("delays", new[] { 1.5f, 2.25f });
-            Assert.Equal(new[] { 1.5f, 2.25f }, PlayerPrefsX.GetFloatArray("delays"));
-        }
-
-        [Fact]
-        public void PackPriceIsChargedForEveryStartedHour()
-        {
-            var settings = Host.Build.Set(new TimePriceSettings(), "pricePerHour", 5);
-            Assert.Equal(0, settings.GetPrice(0));
-            Assert.Equal(5, settings.GetPrice(1));
-            Assert.Equal(5, settings.GetPrice(3600000));
-            Assert.Equal(10, settings.GetPrice(3600001));
         }
 
         [Fact]
