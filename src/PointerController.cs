@@ -225,7 +225,7 @@ public class PointerController : MonoBehaviour {
 	}
 
 	private void OnDisable() {
-		PointerMaker.CurrentActivePointer = null;
+		if (PointerMaker.CurrentActivePointer == this) PointerMaker.CurrentActivePointer = null;
 		if (parentPointer != null) {
 			parentPointer.SetActive(false);
 		}

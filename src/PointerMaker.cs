@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds the pointer whose controller was enabled or disabled last.
+/// Holds the pointer whose controller was enabled last, until that controller is disabled.
 /// </summary>
 public static class PointerMaker {
 	public static PointerController CurrentActivePointer;
