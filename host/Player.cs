@@ -9,6 +9,7 @@ using StandIn;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace Host
@@ -92,18 +93,22 @@ namespace Host
         {
             RotationWheel wheel = Object.FindObjectOfType<RotationWheel>();
             if (wheel == null) return;
-            var data = new PointerEventData(null);
+            var data = new PointerEventData(null) { position = Camera.main.WorldToScreenPoint(wheel.transform.position) };
+            Input.SetMouse(data.position, true);
             wheel.OnPointerDown(data);
             wheel.OnBeginDrag(data);
             const int steps = 5;
             for (int i = 0; i < steps; i++)
             {
                 data.delta = new Vector2(dx / steps, 0);
+                data.position += data.delta;
+                Input.SetMouse(data.position, true);
                 wheel.OnDrag(data);
                 frame(FrameTime);
             }
-            wheel.OnEndDrag(data);
+            Input.SetMouse(data.position, false);
             wheel.OnPointerUp(data);
+            wheel.OnEndDrag(data);
             frame(FrameTime);
         }
 
@@ -141,6 +146,15 @@ namespace Host
             return screen.ToString();
         }
 
+        private static bool IsOnField((int x, int y) cell)
+        {
+            FieldScript field = FieldScript.Instance;
+            if (field != null && field.Field != null && cell.x >= 0 && cell.y >= 0 && cell.x < field.FieldWidth && cell.y < field.FieldHeight)
+                return true;
+            Console.WriteLine("host: no cell " + cell.x + "," + cell.y);
+            return false;
+        }
+
         /// <summary>Runs one command line; false when it asks to quit.</summary>
         public bool Run(string line)
         {
@@ -153,10 +167,15 @@ namespace Host
                     Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
                     break;
                 case "tap":
-                    Tap(numbers[0], numbers[1]);
-                    break;
                 case "drag":
-                    Drag(Enumerable.Range(0, numbers.Length / 2).Select(i => (numbers[2 * i], numbers[2 * i + 1])).ToArray());
+                    var cells = Enumerable.Range(0, numbers.Length / 2).Select(i => (numbers[2 * i], numbers[2 * i + 1])).ToArray();
+                    if (cells.All(IsOnField)) Drag(cells);
+                    break;
+                case "choose":
+                    Dropdown dropdown = FindObject(words[1])?.GetComponent<Dropdown>();
+                    int option = dropdown == null ? -1 : dropdown.options.FindIndex(o => o.text == string.Join(" ", words.Skip(2)));
+                    if (option >= 0) dropdown.value = option;
+                    else Console.WriteLine("host: no option " + string.Join(" ", words.Skip(2)) + " in " + words[1]);
                     break;
                 case "click":
                     string name = string.Join(" ", words.Skip(1));

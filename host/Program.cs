@@ -38,6 +38,9 @@ namespace Host
                 double wait = next - clock.Elapsed.TotalSeconds;
                 if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
                 Engine.Frame(delta);
+                if (!Engine.QuitRequested) return;
+                PlayerPrefs.Save();
+                Environment.Exit(0);
             }
 
             var player = new Player(RealTimeFrame);

@@ -104,7 +104,6 @@ namespace Host
             UiButtonsController ui = null;
             GameRulesController rules = null;
             TextMeshProUGUI townSize = Text("TownSizeText", Obj("TownSizePanel", canvas).transform, string.Empty, "GameScreen.TownSize");
-            TextMeshProUGUI levelNumber = Text("LevelNumberText", Obj("LevelNumberPanel", canvas).transform, string.Empty, "GameScreen.Level");
             Button menuButton = Button("MenuButton", canvas, () => ui.OnGoToMenuButtonPressed());
             Button clearButton = Button("ClearButton", canvas, () => ui.OnClearFieldButtonPressed());
             Button rulesButton = Button("RulesButton", canvas, () => rules.Show());
@@ -120,7 +119,7 @@ namespace Host
             Add<AlphaAnimatedImage>(Button("CloseRulesButton", rulesObject.transform, () => rules.Hide()).gameObject);
 
             GameObject levelComplete = LevelCompletePanel(canvas, background, screenshotCamera);
-            AccentOverlay(canvas, ui);
+            if (!tutorial) AccentOverlay(canvas, ui);
 
             Sprite[] sides(string name) => Arts(name, 2).Select(s => Art(s.name, 1, 0.5f)).ToArray();
             var orientations = (Cell.CellOrientation[])Enum.GetValues(typeof(Cell.CellOrientation));
@@ -128,7 +127,8 @@ namespace Host
             Set(field, "CellPrefab", CellPrefab(orientations));
             Set(field, "UiTextTownsOnRiversPrefab", RiverTextPrefab());
             Set(field, "UiTextTown", Params(townSize, "SIZE"));
-            Set(field, "UiLevelNumber", Params(levelNumber, "NUMBER", "COUNT"));
+            if (!tutorial)
+                Set(field, "UiLevelNumber", Params(Text("LevelNumberText", Obj("LevelNumberPanel", canvas).transform, string.Empty, "GameScreen.Level"), "NUMBER", "COUNT"));
             Set(field, "CornerPrefabs", Arts("Corner", 4).Select(s => Art(s.name, 0.5f, 0.5f)).ToArray());
             Set(field, "LeftPrefabs", Arts("Left Side", 2).Select(s => Art(s.name, 0.5f, 1)).ToArray());
             Set(field, "RightPrefabs", Arts("Right Side", 2).Select(s => Art(s.name, 0.5f, 1)).ToArray());

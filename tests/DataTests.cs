@@ -33,8 +33,10 @@ namespace Tests
                 for (int level = 0; level < packs[pack].Configs.Length; level++) Check(game, game.Level(pack, level));
             }
 
+            LevelLoader.Instance.SetTutorialPassed(false);
             LevelLoader.Instance.LoadTutorial();
             game.Until(() => Engine.ActiveSceneName == SceneNamesProvider.Tutorial);
+            LevelLoader.Instance.SetTutorialPassed(true);
             SceneManager.LoadScene(SceneNamesProvider.Game);
             game.Until(() => Engine.ActiveSceneName == SceneNamesProvider.Game);
             game.Player.Wait(0.5f);

@@ -57,6 +57,10 @@ namespace Tests
                 game.Player.Drag((x1, y1), (x2, y2));
             }
 
+            Assert.Equal("Welcome!", Player.FindObject("MessageText").GetComponent<TMPro.TMP_Text>().text);
+            game.Player.Tap(3, 3);
+            Assert.Empty(FieldScript.Instance.Towns);
+
             TapWhenOnlyItIsOpen(0, 3);
             TapWhenOnlyItIsOpen(1, 3);
             SwipeWhenOpen(0, 1, 0, 0);
@@ -172,10 +176,11 @@ namespace Tests
             game.Player.Click("Segment 2");
             game.Until(() => Levels().SequenceEqual(Packs.Instance.PackArray[1].Configs.Select(c => c.Uid)), 5);
 
-            game.Player.Spin(150);
+            game.Player.Spin(400);
             game.Until(() => !Levels().SequenceEqual(Packs.Instance.PackArray[1].Configs.Select(c => c.Uid)), 10);
             game.Player.Wait(2);
             Segment selected = Object.FindObjectsOfType<Segment>().Single(s => s.Selected);
+            Assert.Equal(1, selected.PackReference.Number);
             Assert.Equal(selected.PackReference.Configs.Select(c => c.Uid), Levels());
             Assert.True(Mathf.Abs(Mathf.DeltaAngle(selected.transform.rotation.eulerAngles.z, 0)) < 1);
 
@@ -239,10 +244,15 @@ namespace Tests
         }
 
         [Fact]
-        public void GiftGivesHintsOnceItsWaitHasPassed()
+        public void PurchaseTutorialLeadsFromTheGiftToANewPackAndTheGiftReturnsOnceItsWaitHasPassed()
         {
-            void PurchaseTutorialDone() => PlayerPrefs.SetInt("ShowPurchaseTutorial", 1);
-            using (var game = new Session(prefs: PurchaseTutorialDone))
+            void StartPacksSolved()
+            {
+                foreach (JsonClasses.GameLevelConfig level in Packs.Instance.PackArray.Take(LevelLoader.PackAmountAvailableOnStart).SelectMany(p => p.Configs))
+                    PlayerPrefsX.AddToStringArray(LevelLoader.PrefsKeyPassedLevels, level.Uid, unique: true);
+            }
+            string folder = Session.NewFolder();
+            using (var game = new Session(prefs: StartPacksSolved, folder: folder))
             {
                 UnityEngine.UI.Button gift = Player.FindObject("GiftButton").GetComponent<UnityEngine.UI.Button>();
                 Assert.True(gift.interactable);
@@ -252,15 +262,22 @@ namespace Tests
                 Assert.False(gift.interactable);
                 game.Player.Click("GiftButton");
                 Assert.Equal(8, TipManager.Instance.CurrentTipCount);
+
+                game.Player.Click("GetMorePacks");
+                game.Player.Click("BuyPackButton");
+                game.Until(() => Packs.Instance.PackArray[3].IsAvalable, 10);
+                Assert.True(PlayerPrefs.HasKey("ShowPurchaseTutorial"));
+                game.Level(3, 0);
+                LevelLoader.Instance.LoadMenu();
+                game.Until(() => Engine.ActiveSceneName == SceneNamesProvider.Menu);
+                game.Player.Wait(1);
+                Assert.NotNull(Player.FindObject("GiftButton"));
             }
-            using (new Session(prefs: () =>
-            {
-                PurchaseTutorialDone();
-                PlayerPrefs.SetString("LastTimeGiftOpen", System.DateTime.Now.AddMinutes(-31).Ticks.ToString());
-            }))
+            using (new Session(folder: folder, prefs: () => PlayerPrefs.SetString("LastTimeGiftOpen", System.DateTime.Now.AddMinutes(-31).Ticks.ToString())))
             {
                 Assert.True(Player.FindObject("GiftButton").GetComponent<UnityEngine.UI.Button>().interactable);
             }
+            Directory.Delete(folder, true);
         }
 
         [Fact]

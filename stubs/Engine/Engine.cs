@@ -29,6 +29,8 @@ namespace StandIn
         public static readonly List<string> Records = new List<string>();
         public static bool Echo = true;
         public static string ActiveSceneName { get; private set; } = string.Empty;
+        /// <summary>Set by Application.Quit: the driver ends the player after the frame.</summary>
+        public static bool QuitRequested { get; internal set; }
 
         public static void Log(string source, string text)
         {
@@ -54,6 +56,7 @@ namespace StandIn
             PlayerPrefs.Reload();
             lock (Records) Records.Clear();
             pendingScene = null;
+            QuitRequested = false;
             ActiveSceneName = string.Empty;
             Time.time = 0;
             Time.frameCount = 0;

@@ -74,7 +74,11 @@ namespace UnityEngine
         public static void SetStackTraceLogType(LogType logType, StackTraceLogType stackTraceType) { }
         public static void OpenURL(string url) => Engine.Log("url", url);
         public static void ExternalCall(string functionName, params object[] args) => Engine.Log("external", functionName);
-        public static void Quit() => Engine.Log("app", "quit");
+        public static void Quit()
+        {
+            Engine.Log("app", "quit");
+            Engine.QuitRequested = true;
+        }
     }
 
     public static class Debug
