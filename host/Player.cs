@@ -173,9 +173,10 @@ namespace Host
                     break;
                 case "choose":
                     Dropdown dropdown = FindObject(words[1])?.GetComponent<Dropdown>();
-                    int option = dropdown == null ? -1 : dropdown.options.FindIndex(o => o.text == string.Join(" ", words.Skip(2)));
+                    string text = string.Join(" ", words.Skip(2));
+                    int option = dropdown == null ? -1 : dropdown.options.FindIndex(o => o.text == text);
                     if (option >= 0) dropdown.value = option;
-                    else Console.WriteLine("host: no option " + string.Join(" ", words.Skip(2)) + " in " + words[1]);
+                    else Console.WriteLine("host: no option " + text + " in " + words[1]);
                     break;
                 case "click":
                     string name = string.Join(" ", words.Skip(1));
