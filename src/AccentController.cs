@@ -33,7 +33,7 @@ public class AccentController : MonoSingleton<AccentController>
     {
         SetActive(true);
 
-        mask.transform.position = position;
+        (isUI ? uiMask.transform : mask.transform).position = position;
         // Size applies only to the sprite mask. The UI mask keeps its own rect size.
         if (!isUI)
         {

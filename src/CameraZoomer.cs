@@ -47,10 +47,10 @@ public class CameraZoomer : MonoBehaviour
 
     private void Update()
     {
-        // This stops only when the size matches exactly and the summed gap of absolute x and y is
+        // This stops only when the size matches exactly and the summed absolute gap in x and y is
         // at most 0.1.
         if ((camera.orthographicSize == destinationOrthoSize)
-            && (Mathf.Abs(transform.position.x) - Mathf.Abs(targetPosition.x) + (Mathf.Abs(transform.position.y) - Mathf.Abs(targetPosition.y))) <= 0.1f)
+            && (Mathf.Abs(transform.position.x - targetPosition.x) + Mathf.Abs(transform.position.y - targetPosition.y)) <= 0.1f)
         {
             return;
         }

@@ -55,11 +55,15 @@ public class InfoWindowController : MonoBehaviour
         Menu.MenuController.Instance.Selector.Timer.Elapsed -= OnTimerElapsed;
     }
     /// <summary>
-    /// When the pack timer runs out the offer is moot, so any tutorial pointer is cleared and the
-    /// popup closes.
+    /// When the pack timer runs out while the popup is shown the offer is moot, so any tutorial
+    /// pointer is cleared and the popup closes.
     /// </summary>
     private void OnTimerElapsed()
     {
+        if (!raycastDisabler.gameObject.activeSelf)
+        {
+            return;
+        }
         if (PointerMaker.CurrentActivePointer != null)
         {
             PointerMaker.CurrentActivePointer.Destroy(0);

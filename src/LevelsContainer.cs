@@ -27,7 +27,7 @@ public class LevelsContainer : ScriptableObject
 
         Dictionary<string, float> uidsWithTime = new Dictionary<string, float>();
 
-        List<string> textToParse = statData.ToString().Replace("\r", string.Empty).Split('\n').ToList();
+        List<string> textToParse = statData.ToString().Replace("\r", string.Empty).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).ToList();
 
         int averageColumnId = textToParse[0].Split(',').ToList().IndexOf("Avg");
         int uidsColumnId = textToParse[0].Split(',').ToList().IndexOf("Uid");
@@ -37,7 +37,7 @@ public class LevelsContainer : ScriptableObject
 
         foreach (string line in textToParse)
         {
-            uidsWithTime.Add(line.Split(',')[uidsColumnId], int.Parse(line.Split(',')[averageColumnId]));
+            uidsWithTime.Add(line.Split(',')[uidsColumnId], float.Parse(line.Split(',')[averageColumnId], System.Globalization.CultureInfo.InvariantCulture));
         }
 
         for (int i = 0; i < gameLevelConfigs.Length; i++)

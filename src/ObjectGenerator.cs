@@ -98,7 +98,7 @@ public class ObjectGenerator : MonoBehaviour
                     float xCurve = (radius - minRadius) / (maxRadius - minRadius);
                     // 0 at the bottom of the screen band, 1 at the top; drives depth so lower
                     // objects sit at a different z from higher ones.
-                    float yCurve = (yPos - (Bottom - maxYOffset)) / ((Top + maxYOffset) - (Bottom - maxYOffset));
+                    float yCurve = (yPos + center.y - (Bottom - maxYOffset)) / ((Top + maxYOffset) - (Bottom - maxYOffset));
                     float rand = Random.Range(0f, 1f);
                     float scale = Random.Range(CollectionOfObjectsForSpawn[i].minScale, CollectionOfObjectsForSpawn[i].maxScale);
                     if (rand < CollectionOfObjectsForSpawn[i].curve.Evaluate(xCurve))
@@ -115,7 +115,7 @@ public class ObjectGenerator : MonoBehaviour
                             if (qualityCount >= randQuality)
                                 break;
                         }
-                        Vector3 spawnPos = new Vector3(xPos, yPos, Mathf.Lerp(CollectionOfObjectsForSpawn[i].minDepth, CollectionOfObjectsForSpawn[i].maxDepth, yCurve));
+                        Vector3 spawnPos = new Vector3(xPos + center.x, yPos + center.y, Mathf.Lerp(CollectionOfObjectsForSpawn[i].minDepth, CollectionOfObjectsForSpawn[i].maxDepth, yCurve));
                         CollisionObject colObj = CollectionOfObjectsForSpawn[i].objects[objIndex];
                         bool isAllreadyContains = false;
                         

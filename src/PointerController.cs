@@ -27,7 +27,8 @@ public class PointerController : MonoBehaviour {
 
 	/// <summary>
 	/// If the component is disabled and the prefab is the same, it is only re-enabled and OnEnable
-	/// reactivates the existing pointer. Otherwise a new pointer is instantiated.
+	/// reactivates the existing pointer. Otherwise an existing pointer is destroyed and a new one is
+	/// instantiated.
 	/// </summary>
 	public void SetPointerPrefab(GameObject prefab) {
 		if (!enabled && pointerPrefab == prefab) {
@@ -35,6 +36,9 @@ public class PointerController : MonoBehaviour {
 		}
 		else {
 			pointerPrefab = prefab;
+			if (parentPointer != null) {
+				Destroy(parentPointer);
+			}
 			CreatePointer();
 		}
 	}

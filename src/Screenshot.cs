@@ -45,6 +45,11 @@ public class Screenshot : MonoBehaviour
         // Waits one frame so the newly enabled camera and frame canvas render before reading
         // pixels.
         yield return null;
+        // The previous shot's texture is released before it is replaced.
+        if (Result != null)
+        {
+            Destroy(Result);
+        }
         Result = TakeScreenshot();
         sharePhotoController.SetImage(Result);
         sharePhotoController.Show();

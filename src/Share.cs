@@ -66,7 +66,7 @@ public class Share
         AndroidJavaObject uriObject;
         AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-        if (CurrentSDK > 24)
+        if (CurrentSDK >= 24)
         {
             AndroidJavaClass fileProviderClass = new AndroidJavaClass("android.support.v4.content.FileProvider");
             uriObject = fileProviderClass.CallStatic<AndroidJavaObject>("getUriForFile", currentActivity, "com.ixbevan.riverspuzzle.provider", new AndroidJavaObject("java.io.File", imageFilePath));

@@ -49,7 +49,7 @@ public class UiButtonsController : MonoBehaviour {
     private void Update() {
         if (Input.GetKeyDown(KeyCode.Escape)) {
             if (SceneManager.GetActiveScene().name != SceneNamesProvider.Tutorial) {
-                Utilities.MonoSingleton<LevelLoader>.Instance.LoadMenu();
+                OnGoToMenuButtonPressed();
             }
         }
     }

@@ -60,6 +60,10 @@ namespace Tests
             Assert.Equal("Welcome!", Player.FindObject("MessageText").GetComponent<TMPro.TMP_Text>().text);
             game.Player.Tap(3, 3);
             Assert.Empty(FieldScript.Instance.Towns);
+            TMPro.TMP_Text message = Player.FindObject("MessageText").GetComponent<TMPro.TMP_Text>();
+            game.Until(() => message.text == I2.Loc.ScriptLocalization.Tutorial_LetsPopulate);
+            game.Player.Wait(2);
+            Assert.Equal(I2.Loc.ScriptLocalization.Tutorial_LetsPopulate, message.text);
 
             TapWhenOnlyItIsOpen(0, 3);
             TapWhenOnlyItIsOpen(1, 3);
@@ -428,6 +432,17 @@ namespace Tests
             game.Player.Wait(3);
             Assert.NotEqual(walker, Player.FindObject("Walker").transform.position);
             Assert.NotEqual(turned.eulerAngles.z, windmill.rotation.eulerAngles.z);
+
+            // A field away from the origin: the scenery lands on the screen around it, deeper the higher it stands.
+            foreach (GameObject edge in GameObject.FindGameObjectsWithTag("FieldEdge")) edge.transform.position += new Vector3(20, 20);
+            Camera.main.transform.position += new Vector3(20, 20);
+            ObjectGenerator moved = new GameObject("Moved Scenery").AddComponent<ObjectGenerator>();
+            moved.CollectionOfObjectsForSpawn = generator.CollectionOfObjectsForSpawn;
+            game.Player.Frames(1);
+            Vector3 low = Camera.main.ViewportToWorldPoint(Vector3.zero), high = Camera.main.ViewportToWorldPoint(Vector3.one);
+            CollisionObject[] plants = moved.GetComponentsInChildren<CollisionObject>(true).Where(o => !o.name.Contains("ground")).OrderBy(o => o.transform.position.y).ToArray();
+            Assert.All(plants, o => Assert.InRange(o.transform.position.x, low.x - 1, high.x + 1));
+            Assert.True(plants.First().transform.position.z < plants.Last().transform.position.z);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using GameScreen;
 using LevelPacks;
@@ -62,6 +63,8 @@ namespace Tests
             pages.PreviousPage();
             Assert.Equal(1, pages.CurrentPage);
             Assert.False(previous.interactable);
+            pages.MaxPageCount = 1;
+            Assert.False(next.interactable);
         }
 
         [Fact]
@@ -124,13 +127,26 @@ namespace Tests
             using var game = new Session();
             JsonClasses.GameLevelConfig[] pack = Packs.Instance.PackArray[0].Configs;
             var extra = new JsonClasses.GameLevelConfig { Uid = "extra" };
-            var levels = ScriptableObject.CreateInstance<LevelsContainer>();
-            levels.GameLevelConfigs = new[] { extra, pack[3], pack[0] };
-
-            levels.SortByComplitionTime();
+            // Stats with fractions of a second and a closing line break.
+            string root = Resources.Root;
+            Resources.Root = Session.NewFolder();
+            Directory.CreateDirectory(Resources.Root);
+            File.WriteAllText(Path.Combine(Resources.Root, "River Levels.csv"), $"Uid,Avg\n{pack[3].Uid},40\n{pack[0].Uid},35.5\n");
+            LevelsContainer levels;
+            try
+            {
+                levels = ScriptableObject.CreateInstance<LevelsContainer>();
+                levels.GameLevelConfigs = new[] { extra, pack[3], pack[0] };
+                levels.SortByComplitionTime();
+            }
+            finally
+            {
+                Directory.Delete(Resources.Root, true);
+                Resources.Root = root;
+            }
             Assert.Equal(new[] { pack[0].Uid, pack[3].Uid, "extra" }, levels.GameLevelConfigs.Select(l => l.Uid));
             Assert.Equal(1000, levels.GameLevelConfigs[2].AverageComplitionTime);
-            Assert.True(Packs.Instance.PackArray[0].Configs[0].AverageComplitionTime < 1000);
+            Assert.Equal(35.5f, Packs.Instance.PackArray[0].Configs[0].AverageComplitionTime);
 
             levels.RemoveIfInPacks();
             Assert.Equal("extra", Assert.Single(levels.GameLevelConfigs).Uid);

@@ -73,18 +73,19 @@ namespace Ads
                     if (dependencyStatus == DependencyStatus.Available)
                     {
                         InitializeFirebase();
+                        FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero).ContinueWith(LoadRemote, TaskScheduler.FromCurrentSynchronizationContext());
                     }
                     else
                     {
                         Debug.LogError(
                             "Could not resolve all Firebase dependencies: " + dependencyStatus);
                     }
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext());
             }
             else
             {
                 InitializeFirebase();
-                FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero).ContinueWith(LoadRemote);
+                FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero).ContinueWith(LoadRemote, TaskScheduler.FromCurrentSynchronizationContext());
             }
         }
 
@@ -120,6 +121,8 @@ namespace Ads
         {
             fieldInfos = new List<FieldInfo>();
             nextLevelFieldInfos = new List<FieldInfo>();
+            currentIndex = 0;
+            nextLevelCurrentIndex = 0;
             FieldInfo[] appodealFields = typeof(Appodeal).GetFields(BindingFlags.Public | BindingFlags.Static);
           
             try
@@ -240,7 +243,10 @@ namespace Ads
             TipManager.Instance.GetRewardedHints();
         }
 
-        public void onRewardedVideoClosed(bool finished) { }
+        public void onRewardedVideoClosed(bool finished)
+        {
+            IsAdShowing = false;
+        }
         #endregion
 
         private IEnumerator Delay(float time, Action function)

@@ -221,12 +221,12 @@ namespace GameScreen
             for (var i = 0; i < FieldHeight; i++)
             {
                 var leftSide = Instantiate(edgePrefab, transform);
-                leftSide.sprite = LeftPrefabs[Random.Range(0, LeftPrefabs.Length - 1)];
+                leftSide.sprite = LeftPrefabs[Random.Range(0, LeftPrefabs.Length)];
                 float sideWidthSize = leftSide.sprite.bounds.size.x;
                 leftSide.transform.position = new Vector3(-sideWidthSize / 2, -i * cellHeightSize) + defaultPositionForSides;
                 
                 var rightSide = Instantiate(edgePrefab, transform);
-                rightSide.sprite = RightPrefabs[Random.Range(0, RightPrefabs.Length - 1)];
+                rightSide.sprite = RightPrefabs[Random.Range(0, RightPrefabs.Length)];
                 sideWidthSize = rightSide.sprite.bounds.size.x;
                 rightSide.transform.position = new Vector3(FieldWidth * cellWidthSize + sideWidthSize / 2,
                                                                 -i * cellHeightSize) + defaultPositionForSides;
@@ -237,12 +237,12 @@ namespace GameScreen
             for (var i = 0; i < FieldWidth; i++)
             {
                 var topSide = Instantiate(edgePrefab, transform);
-                topSide.sprite = TopPrefabs[Random.Range(0, TopPrefabs.Length - 1)];
+                topSide.sprite = TopPrefabs[Random.Range(0, TopPrefabs.Length)];
                 float sideHeightSize = topSide.sprite.bounds.size.y;
                 topSide.transform.position = new Vector3(i * cellWidthSize ,
                                                                 sideHeightSize / 2) + defaultPositionForTopBottoms;
                 var bottomSide = Instantiate(edgePrefab, transform);
-                bottomSide.sprite = BottomPrefabs[Random.Range(0, BottomPrefabs.Length - 1)];
+                bottomSide.sprite = BottomPrefabs[Random.Range(0, BottomPrefabs.Length)];
                 sideHeightSize = bottomSide.sprite.bounds.size.y;
                 bottomSide.transform.position = new Vector3(i * cellWidthSize ,
                                                                 -FieldHeight * cellHeightSize - sideHeightSize / 2) + defaultPositionForTopBottoms;

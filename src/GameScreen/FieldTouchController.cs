@@ -51,9 +51,11 @@ namespace GameScreen
                 {
                     listToAdd = PathFind(disruptedPath[i], disruptedPath[i + 1]);
 
+                    // The route holds both of its ends, which are path cells already, so only its
+                    // inner cells are added.
                     if (listToAdd.Count != 0)
                     {
-                        newDisruptedPath.AddRange(listToAdd);
+                        newDisruptedPath.AddRange(listToAdd.Skip(1).Take(listToAdd.Count - 2));
                         listToAdd.Clear();
                     }
                 }
@@ -76,14 +78,10 @@ namespace GameScreen
             return disruptedPath;
         }
 
-        private void OnMouseDown()
-        {
-            isPointerDown = true;
-        }
-
         private void OnMouseUp()
         {
             isPointerDown = false;
+            isCleaning = false;
         }
 
         private void Update()
@@ -109,8 +107,7 @@ namespace GameScreen
 
                     if (!cell.IsClickable) return;
 
-                    // isPointerDown is also set by OnMouseDown, so this branch runs only on the
-                    // first frame of a press that began outside this collider.
+                    // This branch runs on the first frame of a press that reaches a cell.
                     if (!isPointerDown)
                     {
                         if (!cell.IsClicked)

@@ -82,9 +82,12 @@ namespace Menu
 
 			if (LevelLoader.Instance.CurrentLevel.Uid != null)
 			{
-				// With a 4x3 grid (12 per page), number 13 gives page 13 / 12 + 1 = 2.
-				CurrentPage = LevelLoader.Instance.LastLevelNumber / (maxHorizontalCount * maxVerticalCount) + 1;
+				// The size is set on page 1, which every size has, and the last level's page is
+				// then drawn from that size's levels.
+				CurrentPage = 1;
 				CurrentSize = LevelLoader.Instance.LastTownSize;
+				// With a 4x3 grid (12 per page), number 13 gives page (13 - 1) / 12 + 1 = 2.
+				CurrentPage = (LevelLoader.Instance.LastLevelNumber - 1) / (maxHorizontalCount * maxVerticalCount) + 1;
 			}
 			else
 			{

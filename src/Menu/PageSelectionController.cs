@@ -23,6 +23,7 @@ namespace Menu {
             set {
                 maxPageCount = value;
                 ChangeText();
+                CalculateButtonInteractability();
             }
         }
 

@@ -21,7 +21,7 @@ namespace Tutorial
         private bool setTriggerAlready;
         
         public ShowUIState(TutorialUIController tutorialUiController, Sprite image, string message, string analyticsEventName, bool needStayUntilNextStateComplete) : 
-            this(tutorialUiController, image, message, analyticsEventName, 0, 0, needStayUntilNextStateComplete)
+            this(tutorialUiController, image, message, analyticsEventName, 0, 4f, needStayUntilNextStateComplete)
         {
         }
 

@@ -108,6 +108,7 @@ namespace Tutorial
                 if (pointController == null)
                 {
                     pointController = PointerMaker.PlacePointer(AccentCells[index].gameObject, pointerPrefab);
+                    lastClickedCellIndex = index;
                 }
                 else if (lastClickedCellIndex != index)
                 {

@@ -22,6 +22,7 @@ namespace StandIn
         private static readonly List<(Object target, float at)> destroyQueue = new List<(Object, float)>();
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         private static readonly FrameScheduler scheduler = new FrameScheduler();
+        private static readonly FrameContext context = new FrameContext();
         private static string pendingScene;
         private static bool loading;
         private static float fixedTime;
@@ -224,9 +225,18 @@ namespace StandIn
         /// <summary>Runs one frame of the engine with the given time step.</summary>
         public static void Frame(float deltaTime)
         {
-            var task = new Task(() => RunFrame(deltaTime));
-            task.RunSynchronously(scheduler);
-            task.GetAwaiter().GetResult();
+            SynchronizationContext previous = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(context);
+            try
+            {
+                var task = new Task(() => RunFrame(deltaTime));
+                task.RunSynchronously(scheduler);
+                task.GetAwaiter().GetResult();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
         }
 
         private static void RunFrame(float deltaTime)
@@ -272,6 +282,12 @@ namespace StandIn
         public static void Pause(bool paused)
         {
             foreach (Behaviour behaviour in Running()) if (!behaviour.destroyed) Call(behaviour, "OnApplicationPause", paused);
+        }
+
+        /// <summary>The engine thread's synchronization context: what is posted to it runs at the start of the next frame.</summary>
+        private sealed class FrameContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback callback, object state) => new Task(() => callback(state)).Start(scheduler);
         }
 
         /// <summary>Runs continuations of tasks started by the scripts on the engine's own thread.</summary>

@@ -97,14 +97,16 @@ namespace MultisceneManagers.Ads
 					dependencyStatus = FirebaseApp.CheckDependencies();
 					if (dependencyStatus == DependencyStatus.Available) {
 						InitializeFirebase();
+						FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero)
+							.ContinueWith(LoadRemote, TaskScheduler.FromCurrentSynchronizationContext());
 					} else {
 						Debug.LogError("Could not resolve all Firebase dependencies: " + dependencyStatus);
 					}
-				});
+				}, TaskScheduler.FromCurrentSynchronizationContext());
 			} else {
 				InitializeFirebase();
 				FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero)
-					.ContinueWith(LoadRemote);
+					.ContinueWith(LoadRemote, TaskScheduler.FromCurrentSynchronizationContext());
 			}
 		} 
 
@@ -141,6 +143,8 @@ namespace MultisceneManagers.Ads
 		{
 			fieldInfos = new List<FieldInfo>();
 			nextLevelFieldInfos = new List<FieldInfo>();
+			currentIndex = 0;
+			nextLevelCurrentIndex = 0;
 			FieldInfo[] fields = typeof(Appodeal).GetFields(BindingFlags.Static | BindingFlags.Public);
 
 			try
@@ -277,6 +281,7 @@ namespace MultisceneManagers.Ads
 
 		public void onRewardedVideoClosed(bool finished)
 		{
+			IsAdShowing = false;
 		}
 
 		public void onRewardedVideoFinished(int amount, string name)

@@ -11,6 +11,8 @@ namespace Utilities.AlphaAnimation
         public override Color Color
         {
             get {
+                // Fetches on first use so Color works even when called before Awake runs.
+                particleEffect = particleEffect ?? GetComponent<ParticleSystem>();
                 Color result = new Color();
               
                 result.r = particleEffect.colorOverLifetime.color.color.r;
@@ -25,6 +27,7 @@ namespace Utilities.AlphaAnimation
             
             set
             {
+                particleEffect = particleEffect ?? GetComponent<ParticleSystem>();
                 var customModule = particleEffect.colorOverLifetime;
                 var gradient = customModule.color;
                 var alphaKeys = gradient.gradient.alphaKeys;

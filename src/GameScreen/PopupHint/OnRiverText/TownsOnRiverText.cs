@@ -75,9 +75,15 @@ namespace GameScreen.PopupHint.OnRiverText
                 view.gameObject.SetActive(maximum);
                 text.color = incomplete;
 
-                // Only increases animate; a decrease just resets the colour.
+                // Only increases animate; a decrease stops a running animation and resets the colour
+                // and scale.
                 if (!incremented)
                 {
+                    if (currentAnimation != null)
+                    {
+                        StopCoroutine(currentAnimation);
+                        transform.localScale = Vector3.one;
+                    }
                     return;
                 }
 

@@ -137,6 +137,7 @@ namespace Menu.LevelSelection.Grid
                     this.StopCoroutine(coroutine);
                 }
 
+                isButtonsFadingEnd = false;
                 // Fades out with the previous pack's layout so the old buttons keep their places,
                 // then rebuilds for the new pack and fades in after the background move.
                 lerpAlphaCoroutines.Add(this.StartCoroutine(ChangeLevelButtonsAlphaAndMoveToStartPosition(0, firstRowButtonsY + offsetToStartShowPositionYFade, levelButtonsAnimationDuration, previousPackID, 0, () =>
