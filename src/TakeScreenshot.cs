@@ -32,6 +32,10 @@ public class TakeScreenshot : MonoBehaviour {
         // Waits one frame so the activated overlay and camera draw before the capture.
         yield return null;
         
+        // The previous shot's texture is released before it is replaced.
+        if (Result != null) {
+            Destroy(Result);
+        }
         Result = screenshotManager.TakeScreenshot();
         sharePhotoController.SetImage(Result);
         sharePhotoController.Show();

@@ -49,7 +49,13 @@ public class UiButtonsController : MonoBehaviour {
     private void Update() {
         if (Input.GetKeyDown(KeyCode.Escape)) {
             if (SceneManager.GetActiveScene().name != SceneNamesProvider.Tutorial) {
-                OnGoToMenuButtonPressed();
+                // While the level is played Escape is the menu button; once it is solved that
+                // button is hidden and the menu loads as from the complete panel.
+                if (Instance.UIMenuButton.activeSelf) {
+                    OnGoToMenuButtonPressed();
+                } else {
+                    Utilities.MonoSingleton<LevelLoader>.Instance.LoadMenu();
+                }
             }
         }
     }
