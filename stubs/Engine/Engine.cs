@@ -1,7 +1,8 @@
 // The stand-in engine's driver, for the host and the tests: registers how each scene is built,
 // runs one frame with a given delta (fixed steps, Start, Update, coroutines, animators,
 // LateUpdate, rendering callbacks, destruction and scene loading, in the engine's order), sets
-// the input for the next frame, and prints and records what the code logs.
+// the input for the next frame, gives the frame's thread the engine's synchronization context,
+// and prints and records what the code logs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
