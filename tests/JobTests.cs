@@ -57,10 +57,10 @@ namespace Tests
                 game.Player.Drag((x1, y1), (x2, y2));
             }
 
-            Assert.Equal("Welcome!", Player.FindObject("MessageText").GetComponent<TMPro.TMP_Text>().text);
+            TMPro.TMP_Text message = Player.FindObject("MessageText").GetComponent<TMPro.TMP_Text>();
+            Assert.Equal("Welcome!", message.text);
             game.Player.Tap(3, 3);
             Assert.Empty(FieldScript.Instance.Towns);
-            TMPro.TMP_Text message = Player.FindObject("MessageText").GetComponent<TMPro.TMP_Text>();
             game.Until(() => message.text == I2.Loc.ScriptLocalization.Tutorial_LetsPopulate);
             game.Player.Wait(2);
             Assert.Equal(I2.Loc.ScriptLocalization.Tutorial_LetsPopulate, message.text);

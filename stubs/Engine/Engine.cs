@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
@@ -22,7 +21,6 @@ namespace StandIn
         private static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
         private static readonly List<(Object target, float at)> destroyQueue = new List<(Object, float)>();
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-        private static readonly FrameScheduler scheduler = new FrameScheduler();
         private static readonly FrameContext context = new FrameContext();
         private static string pendingScene;
         private static bool loading;
@@ -230,9 +228,7 @@ namespace StandIn
             SynchronizationContext.SetSynchronizationContext(context);
             try
             {
-                var task = new Task(() => RunFrame(deltaTime));
-                task.RunSynchronously(scheduler);
-                task.GetAwaiter().GetResult();
+                RunFrame(deltaTime);
             }
             finally
             {
@@ -242,7 +238,7 @@ namespace StandIn
 
         private static void RunFrame(float deltaTime)
         {
-            scheduler.RunQueued();
+            context.RunQueued();
             Input.BeginFrame();
             Time.frameCount++;
             Time.time += deltaTime;
@@ -285,30 +281,23 @@ namespace StandIn
             foreach (Behaviour behaviour in Running()) if (!behaviour.destroyed) Call(behaviour, "OnApplicationPause", paused);
         }
 
-        /// <summary>The engine thread's synchronization context: what is posted to it runs at the start of the next frame.</summary>
+        /// <summary>
+        /// The engine thread's synchronization context: what is posted to it, from any thread, runs on
+        /// the engine's thread at the start of the next frame.
+        /// </summary>
         private sealed class FrameContext : SynchronizationContext
         {
-            public override void Post(SendOrPostCallback callback, object state) => new Task(() => callback(state)).Start(scheduler);
-        }
+            private readonly Queue<(SendOrPostCallback callback, object state)> queue = new Queue<(SendOrPostCallback, object)>();
 
-        /// <summary>Runs continuations of tasks started by the scripts on the engine's own thread.</summary>
-        private sealed class FrameScheduler : TaskScheduler
-        {
-            private readonly Queue<Task> queue = new Queue<Task>();
-
-            protected override void QueueTask(Task task) { lock (queue) queue.Enqueue(task); }
-
-            protected override bool TryExecuteTaskInline(Task task, bool previouslyQueued) => TryExecuteTask(task);
-
-            protected override IEnumerable<Task> GetScheduledTasks() { lock (queue) return queue.ToArray(); }
+            public override void Post(SendOrPostCallback callback, object state) { lock (queue) queue.Enqueue((callback, state)); }
 
             public void RunQueued()
             {
                 while (true)
                 {
-                    Task next;
+                    (SendOrPostCallback callback, object state) next;
                     lock (queue) { if (queue.Count == 0) return; next = queue.Dequeue(); }
-                    TryExecuteTask(next);
+                    next.callback(next.state);
                 }
             }
         }
