@@ -102,8 +102,7 @@ namespace GameScreen
                 // assumed to carry a Cell.
                 if (Physics.Raycast(ray, out hit, 200f, LayerMask.GetMask("Background")))
                 {
-                    Cell cell;
-                    cell = hit.collider.GetComponent<Cell>();
+                    Cell cell = hit.collider.GetComponent<Cell>();
 
                     if (!cell.IsClickable) return;
 
@@ -152,8 +151,7 @@ namespace GameScreen
                                 {
                                     SoundManager.Instance.PlayDraggingSound();
 
-                                    List<Cell> listToAdd;
-                                    listToAdd = PathFind(path.Last(), cell);
+                                    List<Cell> listToAdd = PathFind(path.Last(), cell);
 
                                     // The route PathFind returns begins at path.Last(), which is
                                     // already in the path, so its first cell is dropped to avoid a
@@ -178,8 +176,7 @@ namespace GameScreen
                                 // after that cell and clears everything beyond it.
                                 if (cell.IsClicked && cell != path.Last()) //Устанна ли ячейка, если да то она является поворотом и поэтому храниться в пути
                                 {                                          //Следовательно, если индекс ячейки совпал с значением в пути, то из пути обрезается избыток, а так же очищаются ячейки из них
-                                    int temp;
-                                    temp = CellIndexInCollection(cell, path);
+                                    int temp = CellIndexInCollection(cell, path);
 
                                     if (temp != -1)
                                     {
@@ -287,8 +284,7 @@ namespace GameScreen
         /// </summary>
         public List<Cell> PathFind(Cell startCell, Cell finishCell)
         {
-            int[,] field;
-            field = new int[FieldScript.Instance.Field.GetLength(0), FieldScript.Instance.Field.GetLength(1)];
+            int[,] field = new int[FieldScript.Instance.Field.GetLength(0), FieldScript.Instance.Field.GetLength(1)];
 
             for (int i = 0; i < FieldScript.Instance.Field.GetLength(0); i++)
             {
@@ -312,8 +308,7 @@ namespace GameScreen
                 }
             }
 
-            List<PathNode.Point> path;
-            path = PathNode.FindPath(field, new PathNode.Point(startCell.X, startCell.Y), new PathNode.Point(finishCell.X, finishCell.Y));
+            List<PathNode.Point> path = PathNode.FindPath(field, new PathNode.Point(startCell.X, startCell.Y), new PathNode.Point(finishCell.X, finishCell.Y));
 
             List<Cell> cells = new List<Cell>();
 

@@ -18,19 +18,15 @@ namespace GameScreen
 
         public static List<List<Cell>> GetConnectedTowns(Cell[,] field)
         {
-            int[,] intField;
-            intField = ConvertCellsToInts(field);
+            int[,] intField = ConvertCellsToInts(field);
 
-            List<List<Point>> result;
-            result = CheckNextCell(new List<List<Point>>(), intField);
+            List<List<Point>> result = CheckNextCell(new List<List<Point>>(), intField);
 
-            List<List<Cell>> towns;
-            towns = new List<List<Cell>>();
+            List<List<Cell>> towns = new List<List<Cell>>();
 
             foreach (List<Point> town in result)
             {
-                List<Cell> tempTown;
-                tempTown = new List<Cell>();
+                List<Cell> tempTown = new List<Cell>();
 
                 foreach (Point point in town)
                 {
@@ -51,8 +47,7 @@ namespace GameScreen
             {
                 town.ForEach(cell =>
                 {
-                    Cell.NeighboursStruct neighboursChecks;
-                    neighboursChecks = new Cell.NeighboursStruct
+                    Cell.NeighboursStruct neighboursChecks = new Cell.NeighboursStruct
                     {
                         Bottom = town.Exists(cell1 => cell1.X == cell.X && cell1.Y + 1 == cell.Y),
                         Top = town.Exists(cell1 => cell1.X == cell.X && cell1.Y - 1 == cell.Y),
@@ -91,8 +86,7 @@ namespace GameScreen
 
             if (field[x, y] == 1)
             {
-                Point point;
-                point = new Point(x, y);
+                Point point = new Point(x, y);
 
                 if (!getNeighbour)
                 {
@@ -117,8 +111,7 @@ namespace GameScreen
         {
             width = cells.GetLength(0);
             height = cells.GetLength(1);
-            int[,] toReturn;
-            toReturn = new int[width, height];
+            int[,] toReturn = new int[width, height];
 
             for (int i = 0; i < width; i++)
             {
@@ -139,8 +132,7 @@ namespace GameScreen
             {
                 foreach (List<Cell> town in towns.Select(t => t.Cells))
                 {
-                    bool allCellsAligns;
-                    allCellsAligns = town.All(cell => configTown.Any(cell.IsEqual)) && town.Count == FieldScript.RightTownLength;
+                    bool allCellsAligns = town.All(cell => configTown.Any(cell.IsEqual)) && town.Count == FieldScript.RightTownLength;
 
                     if (allCellsAligns)
                     {

@@ -25,8 +25,7 @@ namespace Gameplay
             // Time keeps growing, so the curve's wrap mode decides whether the pulse repeats.
             timePassed += Time.deltaTime;
 
-            Color color;
-            color = outterRenderer.color;
+            Color color = outterRenderer.color;
             color.a = lerpCurve.Evaluate(timePassed);
 
             outterRenderer.color = color;

@@ -54,8 +54,7 @@ namespace GameScreen.PopupHint.OnRiverText
                     return;
                 }
 
-                bool incremented;
-                incremented = value > currentTownCount;
+                bool incremented = value > currentTownCount;
 
                 currentTownCount = value;
 
@@ -68,8 +67,7 @@ namespace GameScreen.PopupHint.OnRiverText
                     SoundManager.Instance.PlaySound(SoundManager.Instance.RiverRight);
                 }
 
-                bool maximum;
-                maximum = currentTownCount == MaxTownCount;
+                bool maximum = currentTownCount == MaxTownCount;
 
                 text.gameObject.SetActive(!maximum);
                 view.gameObject.SetActive(maximum);
@@ -118,8 +116,7 @@ namespace GameScreen.PopupHint.OnRiverText
                     ? Color.Lerp(text.color, middleColor, colorCurve.Evaluate(currentTime / duration))
                     : Color.Lerp(lastColor, text.color, colorCurve.Evaluate(currentTime / duration));
 
-                float t;
-                t = animationCurve.Evaluate(currentTime / duration);
+                float t = animationCurve.Evaluate(currentTime / duration);
 
                 transform.localScale = new Vector3(t, t, t);
 
