@@ -7,23 +7,23 @@ public class LocalizedText : MonoBehaviour {
     public string key;
 
     void Start() {
-        var status = GetComponent<Text>();
-        if (status != null) {
-            status.text = LocalizationManager.instance.GetLocalizedValue(key);
+        var text = GetComponent<Text>();
+        if (text != null) {
+            text.text = LocalizationManager.instance.GetLocalizedValue(key);
         }
 
-        var texter = GetComponent<TextMeshPro>();
-        if (texter != null)
+        var textMeshPro = GetComponent<TextMeshPro>();
+        if (textMeshPro != null)
         {
-            texter.text = LocalizationManager.instance.GetLocalizedValue(key);
+            textMeshPro.text = LocalizationManager.instance.GetLocalizedValue(key);
         }
 
 
 
-        var texte = GetComponent<TextMeshProUGUI>();
-        if (texte != null)
+        var textMeshProUgui = GetComponent<TextMeshProUGUI>();
+        if (textMeshProUgui != null)
         {
-            texte.text = LocalizationManager.instance.GetLocalizedValue(key);
+            textMeshProUgui.text = LocalizationManager.instance.GetLocalizedValue(key);
         }
     }
 }

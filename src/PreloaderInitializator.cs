@@ -38,8 +38,8 @@ public class PreloaderInitializator : MonoBehaviour
     {
         // An aspect (width/height) within 0.1 of 0.75, i.e. 0.65 to 0.85, uses the 3:4 sprite.
         // Every other shape uses 9:16.
-        var wh = Math.Abs(Camera.main.aspect - 0.75f) < 0.1f;
-        return wh ? splashImage3_4 : splashImage9_16;
+        var isThreeByFour = Math.Abs(Camera.main.aspect - 0.75f) < 0.1f;
+        return isThreeByFour ? splashImage3_4 : splashImage9_16;
     }
 
     private void Start()

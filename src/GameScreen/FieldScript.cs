@@ -325,7 +325,7 @@ namespace GameScreen
                                                         Cell.CellOrientation.VerticalRight
                                                     };
             
-            var uiOffsetX = CellPrefab.GetSize();
+            var cellSize = CellPrefab.GetSize();
 
             float referenceCameraSize = UiTextTownsOnRiversPrefab.Pad.GetComponent<ConstantPhysicalSizeScaler>().ReferenceCameraSize;
 
@@ -566,8 +566,8 @@ namespace GameScreen
 
                         #endregion
                         TownsOnRiversTexts[river].transform.position = new Vector3(
-                            lastRiverCell.transform.position.x + xOffset * (uiX + uiOffsetX.x*0.5f),
-                            lastRiverCell.transform.position.y + yOffset * (uiY + uiOffsetX.y*0.5f));
+                            lastRiverCell.transform.position.x + xOffset * (uiX + cellSize.x*0.5f),
+                            lastRiverCell.transform.position.y + yOffset * (uiY + cellSize.y*0.5f));
                     }
 
                     cell.IsRiver = true;

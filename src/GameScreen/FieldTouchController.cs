@@ -176,23 +176,23 @@ namespace GameScreen
                                 // after that cell and clears everything beyond it.
                                 if (cell.IsClicked && cell != path.Last()) //Устанна ли ячейка, если да то она является поворотом и поэтому храниться в пути
                                 {                                          //Следовательно, если индекс ячейки совпал с значением в пути, то из пути обрезается избыток, а так же очищаются ячейки из них
-                                    int temp = CellIndexInCollection(cell, path);
+                                    int touchedIndex = CellIndexInCollection(cell, path);
 
-                                    if (temp != -1)
+                                    if (touchedIndex != -1)
                                     {
                                         if (path.Count > 1)
                                         {
-                                            // Walks from the end back to just past temp so only
-                                            // cells after the touched one are cleared; index 0 is
-                                            // never cleared here.
-                                            for (int k = path.Count - 1; k > temp && k != 0; k--)
+                                            // Walks from the end back to just past touchedIndex so
+                                            // only cells after the touched one are cleared; index 0
+                                            // is never cleared here.
+                                            for (int k = path.Count - 1; k > touchedIndex && k != 0; k--)
                                             {
                                                 ClearCell(path[k], true);
                                             }
 
-                                            if (temp >= 0)
+                                            if (touchedIndex >= 0)
                                             {
-                                                path.RemoveRange(temp + 1, path.Count - temp - 1);
+                                                path.RemoveRange(touchedIndex + 1, path.Count - touchedIndex - 1);
                                                 Refresh();
                                             }
                                         }

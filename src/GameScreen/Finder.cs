@@ -126,7 +126,7 @@ namespace GameScreen
 
         public static List<List<Cell>> CompareConfigs(List<Town> towns, List<List<JsonClasses.Cell>> configTowns)
         {
-            List<List<Cell>> towns2 = new List<List<Cell>>();
+            List<List<Cell>> matchingTowns = new List<List<Cell>>();
 
             foreach (List<JsonClasses.Cell> configTown in configTowns)
             {
@@ -136,13 +136,13 @@ namespace GameScreen
 
                     if (allCellsAligns)
                     {
-                        towns2.Add(town);
+                        matchingTowns.Add(town);
                         break;
                     }
                 }
             }
 
-            return towns2;
+            return matchingTowns;
         }
 
         public static List<List<Point>> ConvertCellsToPoints(List<List<Cell>> cells)

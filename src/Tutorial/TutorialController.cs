@@ -207,12 +207,12 @@ public class TutorialController : MonoBehaviour
             riverGlowSprite.gameObject.SetActive(true);
 
             // First() throws if no text has a river with OverallNumberOfTowns == 1.
-            TownsOnRiverText t = FieldScript.Instance.TownsOnRiversTexts.Where(r => r.Key.OverallNumberOfTowns == 1).First().Value;
+            TownsOnRiverText oneTownText = FieldScript.Instance.TownsOnRiversTexts.Where(r => r.Key.OverallNumberOfTowns == 1).First().Value;
             // The pointer is created only when the field is null; otherwise the existing one is
             // shown again.
             if (pointerForBottomRiverTownsAmountText == null)
             {
-                pointerForBottomRiverTownsAmountText = PointerMaker.PlacePointer(t.gameObject, pointingArrow, 0, 0, 0);
+                pointerForBottomRiverTownsAmountText = PointerMaker.PlacePointer(oneTownText.gameObject, pointingArrow, 0, 0, 0);
             }
             else
             {
@@ -280,10 +280,10 @@ public class TutorialController : MonoBehaviour
         // Runs before AboutNumbers so the message appears with both pointers visible. Each query
         // throws if no river has the given town count, 3 or 1.
         stateStack.Push(new Tutorial.CustomActionState(() => {
-            TownsOnRiverText twoResources = FieldScript.Instance.TownsOnRiversTexts.Where(r => r.Key.OverallNumberOfTowns == 3).First().Value;
-            TownsOnRiverText oneResource = FieldScript.Instance.TownsOnRiversTexts.Where(r => r.Key.OverallNumberOfTowns == 1).First().Value;
-            pointerForLeftRiverTownsAmountText = PointerMaker.PlacePointer(twoResources.gameObject, pointingArrow, 0, 0, 0);
-            pointerForBottomRiverTownsAmountText = PointerMaker.PlacePointer(oneResource.gameObject, pointingArrow, 0, 0, 0);
+            TownsOnRiverText threeTownsText = FieldScript.Instance.TownsOnRiversTexts.Where(r => r.Key.OverallNumberOfTowns == 3).First().Value;
+            TownsOnRiverText oneTownText = FieldScript.Instance.TownsOnRiversTexts.Where(r => r.Key.OverallNumberOfTowns == 1).First().Value;
+            pointerForLeftRiverTownsAmountText = PointerMaker.PlacePointer(threeTownsText.gameObject, pointingArrow, 0, 0, 0);
+            pointerForBottomRiverTownsAmountText = PointerMaker.PlacePointer(oneTownText.gameObject, pointingArrow, 0, 0, 0);
             pointerForLeftRiverTownsAmountText.Show();
             pointerForBottomRiverTownsAmountText.Show();
         }));

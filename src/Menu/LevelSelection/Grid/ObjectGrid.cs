@@ -196,11 +196,11 @@ namespace Menu.LevelSelection.Grid
                         
             if (previousPackID != string.Empty)
             {
-                var ppack = packs.PackArray.First(p => p.Uid == previousPackID);
-                int itemCountTemp = ppack.Configs.Length;
-                int rowCountTemp = itemCountTemp / 4 + (itemCountTemp % 4 == 0 ? 0 : 1);
+                var previousPack = packs.PackArray.First(p => p.Uid == previousPackID);
+                int previousItemCount = previousPack.Configs.Length;
+                int previousRowCount = previousItemCount / 4 + (previousItemCount % 4 == 0 ? 0 : 1);
                 // A single row centres its actual count; two or more rows always space for 4.
-                rowsItemCount = rowCountTemp < 2 ? itemCountTemp : 4;
+                rowsItemCount = previousRowCount < 2 ? previousItemCount : 4;
             }
             else
             {
