@@ -33,7 +33,7 @@ public class InfoWindowController : MonoBehaviour
     private void Start()
     {
         // Starts fully transparent with children off, so the first ShowWindow fades in from zero.
-        AlphaAnimation.Animate<InfoWindowController>(this, 0, 0);
+        AlphaAnimation.Animate(this, 0, 0);
         raycastDisabler.gameObject.SetActive(false);
         foreach (Transform item in transform)
         {
@@ -100,7 +100,7 @@ public class InfoWindowController : MonoBehaviour
         {
             item.gameObject.SetActive(true);
         }
-        AlphaAnimation.Animate<InfoWindowController>(this, 1, 0.25f);
+        AlphaAnimation.Animate(this, 1, 0.25f);
     }
 
     public void GetNextPack()
@@ -123,7 +123,7 @@ public class InfoWindowController : MonoBehaviour
     {
         raycastDisabler.gameObject.SetActive(false);
         // Children turn off only after the 0.15s fade ends, so they stay visible while fading.
-        AlphaAnimation.Animate<InfoWindowController>(this, 0, 0.15f, false, 0, controller =>
+        AlphaAnimation.Animate(this, 0, 0.15f, false, 0, controller =>
         {
             foreach (Transform item in transform)
             {

@@ -25,7 +25,7 @@ namespace Ads
 			lastPressDelays.Add(secondsElapsed);
 
 			// Keeps the latest six delays and drops the oldest.
-			if (lastPressDelays.Count > 6)
+			if (lastPressDelays.Count > MaxListSize)
 				lastPressDelays.RemoveAt(0);
 			
 			PlayerPrefsX.SetFloatArray("lastPressDelays", lastPressDelays.ToArray());

@@ -260,7 +260,7 @@ namespace Menu.LevelSelection.Grid
 
             int signFactor = targetYPos < startYPos ? -1 : 1;
 
-            AlphaAnimation.Animate<ObjectGrid>(this, targetAlpha, duration);
+            AlphaAnimation.Animate(this, targetAlpha, duration);
 
             while (timePassed < duration)
             {

@@ -209,7 +209,7 @@ namespace Menu.LevelSelection.WheelSelector
             }
             else
             {
-                timer.StartTimer((firstUnavailablePack.TimeToBecameAvalable).ToMilliseconds());
+                timer.StartTimer(firstUnavailablePack.TimeToBecameAvalable.ToMilliseconds());
 
                 // With no pack available yet, menu input stays off until the first pack unlocks.
                 if (LastAvalableSegmentNumber == 0)
@@ -275,7 +275,7 @@ namespace Menu.LevelSelection.WheelSelector
             if (currentSelectedSegment == null && segment != null)
             {
                 MenuController.Instance.LevelsGrid.AnimationFinished += OnAnimationFinished;
-                RotationEnded(((currentSelectedSegment = segment)).PackReference.Uid);
+                RotationEnded((currentSelectedSegment = segment).PackReference.Uid);
             }
             else
             {
