@@ -14,7 +14,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-    /// <summary>One short test a job, through the game's own code as the host joins it.</summary>
+    /// <summary>What the player does, a test for each, played through the host's scenes on the engine stand-in.</summary>
     public class JobTests
     {
         private static JsonClasses.GameLevelConfig Config(int pack, int level) => Packs.Instance.PackArray[pack].Configs[level];

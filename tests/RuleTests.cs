@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The rules, branches and error paths that the jobs rest on.</summary>
+    /// <summary>The game's rules and error paths: towns, rivers, touches, the loader, hints, the timer and ads.</summary>
     public class RuleTests
     {
         // Pack 1 level 1 (4x4, town size 2): river A needs 2 towns over (3,0) (3,1) (3,2) (2,2) (1,2) (1,3) (0,3);
