@@ -35,8 +35,7 @@ namespace Ads
 		public float GetPredictedDelay()
 		{
 			// Average throws on an empty list, so check IsReady first.
-			var average = lastPressDelays.Average();
-			return average;
+			return lastPressDelays.Average();
 		}
 
 		public bool IsReady()

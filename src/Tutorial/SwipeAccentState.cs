@@ -53,9 +53,7 @@ namespace Tutorial
             Cell leftUpperCell = cellList.First();
             Cell rightUnderCell = cellList.Last();
 
-            Vector3 center = (rightUnderCell.transform.position + leftUpperCell.transform.position) / 2;
-
-            return center;
+            return (rightUnderCell.transform.position + leftUpperCell.transform.position) / 2;
         }
         
         private Vector2 CalculateSize()
