@@ -59,7 +59,7 @@ namespace Ads
         {
             Appodeal.disableLocationPermissionCheck();
             Appodeal.disableWriteExternalStoragePermissionCheck();
-            Appodeal.initialize(appKey, 129);
+            Appodeal.initialize(appKey, Appodeal.INTERSTITIAL | Appodeal.REWARDED_VIDEO);
             Appodeal.setInterstitialCallbacks(this);
             Appodeal.setRewardedVideoCallbacks(this);
             UpdateAds();
@@ -151,7 +151,7 @@ namespace Ads
             {
                 if (!PlayerPrefs.HasKey("NoFirebase"))
                 {
-                    AnalyticsResult result = Analytics.CustomEvent("NoFirebase");
+                    Analytics.CustomEvent("NoFirebase");
                     PlayerPrefs.SetInt("NoFirebase", 1);
                 }
             }
@@ -207,11 +207,11 @@ namespace Ads
             }
         }
 
-        public bool IsAppodealEnabled => Appodeal.isLoaded(129);
+        public bool IsAppodealEnabled => Appodeal.isLoaded(Appodeal.INTERSTITIAL | Appodeal.REWARDED_VIDEO);
 
         public void ShowRewarded()
         {
-            Appodeal.show(128);
+            Appodeal.show(Appodeal.REWARDED_VIDEO);
         }
 
         #region -- IInterstitialAdListener implementation --
