@@ -103,16 +103,16 @@ public class ObjectGenerator : MonoBehaviour
                     float scale = Random.Range(CollectionOfObjectsForSpawn[i].minScale, CollectionOfObjectsForSpawn[i].maxScale);
                     if (rand < CollectionOfObjectsForSpawn[i].curve.Evaluate(xCurve))
                     {
-                        float randQuality = Random.Range(0f, 1f);
-                        float qualityCount = 0;
+                        float randProbability = Random.Range(0f, 1f);
+                        float probabilitySum = 0;
                         int objIndex = 0;
                         for (int k = 0; k < CollectionOfObjectsForSpawn[i].objects.Length; k++)
                         {
                             // Walks the cumulative weights until they pass the roll; if weights
                             // sum below 1 the last object absorbs the remainder.
-                            qualityCount += CollectionOfObjectsForSpawn[i].probability[k];
+                            probabilitySum += CollectionOfObjectsForSpawn[i].probability[k];
                             objIndex = k;
-                            if (qualityCount >= randQuality)
+                            if (probabilitySum >= randProbability)
                                 break;
                         }
                         Vector3 spawnPos = new Vector3(xPos + center.x, yPos + center.y, Mathf.Lerp(CollectionOfObjectsForSpawn[i].minDepth, CollectionOfObjectsForSpawn[i].maxDepth, yCurve));

@@ -227,8 +227,8 @@ namespace GameScreen
 
         private GameObject[] GetGameObjectsByOrientation(CellOrientation orientation, GameobjectVariants[] getFrom)
         {
-            return getFrom.Where(spriteVariant => spriteVariant.CellOrientation.Equals(orientation))
-                .Select(spriteVariant => spriteVariant.PossibleGameobjects).FirstOrDefault();
+            return getFrom.Where(variant => variant.CellOrientation.Equals(orientation))
+                .Select(variant => variant.PossibleGameobjects).FirstOrDefault();
         }
 
         public Vector2 GetSize()

@@ -26,14 +26,14 @@ namespace GameScreen
 
             foreach (List<Point> town in result)
             {
-                List<Cell> tempTown = new List<Cell>();
+                List<Cell> townCells = new List<Cell>();
 
                 foreach (Point point in town)
                 {
-                    tempTown.Add(field[point.x, point.y]);
+                    townCells.Add(field[point.x, point.y]);
                 }
 
-                towns.Add(tempTown);
+                towns.Add(townCells);
             }
 
             AssignNeighbours(ref towns);
@@ -49,10 +49,10 @@ namespace GameScreen
                 {
                     Cell.NeighboursStruct neighboursChecks = new Cell.NeighboursStruct
                     {
-                        Bottom = town.Exists(cell1 => cell1.X == cell.X && cell1.Y + 1 == cell.Y),
-                        Top = town.Exists(cell1 => cell1.X == cell.X && cell1.Y - 1 == cell.Y),
-                        Left = town.Exists(cell1 => cell1.X + 1 == cell.X && cell1.Y == cell.Y),
-                        Right = town.Exists(cell1 => cell1.X - 1 == cell.X && cell1.Y == cell.Y)
+                        Bottom = town.Exists(other => other.X == cell.X && other.Y + 1 == cell.Y),
+                        Top = town.Exists(other => other.X == cell.X && other.Y - 1 == cell.Y),
+                        Left = town.Exists(other => other.X + 1 == cell.X && other.Y == cell.Y),
+                        Right = town.Exists(other => other.X - 1 == cell.X && other.Y == cell.Y)
                     };
 
                     cell.Neighbours = neighboursChecks;
@@ -148,8 +148,8 @@ namespace GameScreen
         public static List<List<Point>> ConvertCellsToPoints(List<List<Cell>> cells)
         {
             return cells
-                .Select(cell => cell
-                    .Select(cell1 => new Point(cell1.X, cell1.Y))
+                .Select(town => town
+                    .Select(cell => new Point(cell.X, cell.Y))
                     .ToList())
                 .ToList();
         }
@@ -157,8 +157,8 @@ namespace GameScreen
         public static List<List<Point>> ConvertCellsToPoints(List<List<JsonClasses.Cell>> cells)
         {
             return cells
-                .Select(cell => cell
-                    .Select(cell1 => new Point(cell1.X, cell1.Y))
+                .Select(town => town
+                    .Select(cell => new Point(cell.X, cell.Y))
                     .ToList())
                 .ToList();
         }

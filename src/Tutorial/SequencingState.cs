@@ -14,10 +14,10 @@ namespace Tutorial
         public override void StartState()
         {
             var field = FieldScript.Instance.Field;
-            int length = field.GetLength(0);
-            int width = field.GetLength(1);
-            for (int i = 0; i < length; ++i)
-                for (int j = 0; j < width; ++j)
+            int width = field.GetLength(0);
+            int height = field.GetLength(1);
+            for (int i = 0; i < width; ++i)
+                for (int j = 0; j < height; ++j)
                 {
                     var cell = field[i, j];
                     // Every field cell outside both lists becomes unclickable, so the player can

@@ -265,15 +265,15 @@ namespace Menu.LevelSelection.Grid
             while (timePassed < duration)
             {
                 float t = timePassed / duration;
-                float newTempAlpha = Mathf.SmoothStep(startAlpha, targetAlpha, t);
-                float newTempYOffset = Mathf.SmoothStep(startYPos, targetYPos, t);
+                float alpha = Mathf.SmoothStep(startAlpha, targetAlpha, t);
+                float yOffset = Mathf.SmoothStep(startYPos, targetYPos, t);
                 // Takes the travelled distance as a magnitude; signFactor gives direction.
-                newTempYOffset = Mathf.Abs(Mathf.Abs(startYPos) - Mathf.Abs(newTempYOffset));
+                yOffset = Mathf.Abs(Mathf.Abs(startYPos) - Mathf.Abs(yOffset));
 
                 for (int i = 0; i < gridItems.Count; i++)
                 {
-                    gridItems[i].transform.GetComponentInChildren<SpriteRenderer>().color = new Color(1f, 1f, 1f, newTempAlpha);
-                    var newPosition = GetItemPositionByIndex(i, previousPackID, offsetToStartShowPositionY) + signFactor * new Vector2(0, newTempYOffset);
+                    gridItems[i].transform.GetComponentInChildren<SpriteRenderer>().color = new Color(1f, 1f, 1f, alpha);
+                    var newPosition = GetItemPositionByIndex(i, previousPackID, offsetToStartShowPositionY) + signFactor * new Vector2(0, yOffset);
                     gridItems[i].transform.position = newPosition;
                 }
                 timePassed += Time.deltaTime;

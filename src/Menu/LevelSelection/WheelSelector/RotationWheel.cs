@@ -255,14 +255,14 @@ namespace Menu.LevelSelection.WheelSelector
 
                     // Keeps the segment's current direction so it can spin from the top back into
                     // that same place.
-                    Vector2 prefAngle = segment.transform.up;
+                    Vector2 previousUp = segment.transform.up;
 
                     ResetSegment(segment);
                     Rotate(segment, 180f);
                     segment.Active = true;
                     segment.Selected = false;
 
-                    yield return Rotate(segment, -Vector2.Angle(segment.transform.up, prefAngle), newPackAvailableSpeed, null);
+                    yield return Rotate(segment, -Vector2.Angle(segment.transform.up, previousUp), newPackAvailableSpeed, null);
 
                 }
 
