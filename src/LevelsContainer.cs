@@ -45,7 +45,7 @@ public class LevelsContainer : ScriptableObject
             gameLevelConfigs[i].AverageComplitionTime = gameLevelConfigs[i].Uid != null &&  uidsWithTime.ContainsKey(gameLevelConfigs[i].Uid) ? uidsWithTime[gameLevelConfigs[i].Uid] : 1000;
         }
 
-        Packs allPacks = Resources.Load<Packs>("Level Packs");
+        Packs allPacks = Packs.Instance;
 
         foreach (Pack pack in allPacks.PackArray)
         {
@@ -58,7 +58,7 @@ public class LevelsContainer : ScriptableObject
     }
     public void RemoveIfInPacks()
     {
-        Packs allPacks = Resources.Load<Packs>("Level Packs");
+        Packs allPacks = Packs.Instance;
 
         List<GameLevelConfig> configsTomodify = gameLevelConfigs.ToList();
         configsTomodify = configsTomodify.GroupBy(x => x.Uid).Select(x => x.First()).ToList();

@@ -19,9 +19,7 @@ public class Share
     public void ShareScreenshot()
     {
         // Always shares the Android link regardless of platform.
-        string url = androidLink;
-
-        ShareScreenshot(screenshotManager.Result, url);
+        ShareScreenshot(screenshotManager.Result, androidLink);
     }
 
     private void ShareScreenshot(Texture2D screenshotTexture, string text)

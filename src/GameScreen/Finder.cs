@@ -47,15 +47,13 @@ namespace GameScreen
             {
                 town.ForEach(cell =>
                 {
-                    Cell.NeighboursStruct neighboursChecks = new Cell.NeighboursStruct
+                    cell.Neighbours = new Cell.NeighboursStruct
                     {
                         Bottom = town.Exists(other => other.X == cell.X && other.Y + 1 == cell.Y),
                         Top = town.Exists(other => other.X == cell.X && other.Y - 1 == cell.Y),
                         Left = town.Exists(other => other.X + 1 == cell.X && other.Y == cell.Y),
                         Right = town.Exists(other => other.X - 1 == cell.X && other.Y == cell.Y)
                     };
-
-                    cell.Neighbours = neighboursChecks;
                 });
             }
         }

@@ -52,7 +52,7 @@ namespace Menu.LevelSelection.WheelSelector
 			float angle = transform.rotation.eulerAngles.z;
 			// eulerAngles.z runs 0 to 360, so this means over 2.5 degrees either side of rest; the
 			// click plays once on leaving, re-armed only on returning.
-			if ((angle > 2.5f && angle < 357.5f))
+			if (angle > 2.5f && angle < 357.5f)
 			{
 			if (!shouldPlaySound) return;
 				SoundManager.Instance.PlayRotateSelectorSound();
